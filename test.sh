@@ -10,7 +10,7 @@ set +e
 mono "$runner" tests/bin/BackEnd.Tests.dll -noshadow -parallel none "$@" | tee /tmp/backend-tests.log
 rc=${PIPESTATUS[0]}
 set -e
-summary=$(grep -E 'Total: [0-9]+' /tmp/backend-tests.log | tail -1)
+summary=$(grep -aE 'Total: [0-9]+' /tmp/backend-tests.log | tail -1)
 total=$(echo "$summary" | sed -E 's/.*Total: ([0-9]+).*/\1/')
 errors=$(echo "$summary" | sed -E 's/.*Errors: ([0-9]+).*/\1/')
 failed=$(( $(echo "$summary" | sed -E 's/.*Failed: ([0-9]+).*/\1/') + errors ))

@@ -4,5 +4,7 @@ web="$MCM_HOME/DorviVel"
 mkdir -p "$web" "$REPO/006_WelneNix/src/DorviVel/bin"
 for f in "$REPO"/006_WelneNix/src/DorviVel/* "$REPO"/006_WelneNix/src/Pages "$REPO"/006_WelneNix/src/Controls; do
   case "$f" in *.cs) continue;; esac
-  ln -sfn "$f" "$web/$(basename "$f")"
+  # Folders are linked; files are copied (Mono serves a linked file cut to the link's length,
+  # and the linker rewrites the deployed web.config).
+  if [ -d "$f" ]; then ln -sfn "$f" "$web/$(basename "$f")"; else cp --remove-destination "$f" "$web/"; fi
 done

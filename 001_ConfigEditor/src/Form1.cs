@@ -3,7 +3,7 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Xml;
-using LinkMCM23;
+using com.alrerel.mcm.BRANELOR;
 
 namespace ConfigEditor
 {
@@ -429,9 +429,13 @@ namespace ConfigEditor
    
             
             // init interface object
-            IInterface my_interface=new CInterfaceClass();
+            LinkMCM30.LinkMCM my_linker=new LinkMCM30.LinkMCM();
+            Interface branelor=new Interface();
+            branelor.mSpeechInterfaceType="html";
+            ServerLicense my_license=new ServerLicense();
+            my_license.Init(branelor);
             string temp;
-            temp=my_interface.CheckLicense("");
+            temp=my_license.CheckLicense("");
             // The licence passes if "ok" appears anywhere in the response. On failure the run
             // stops before the folder is chosen.
             if (temp.IndexOf("ok")<0)
@@ -466,7 +470,7 @@ namespace ConfigEditor
                         {   
                               // The plain name works only because the current directory was set to
                               // the chosen folder above.
-                              line=my_interface.Decrypt(File_info.Name);
+                              line=my_linker.DecryptMCMFile(File_info.Name).OuterXml;
                               //  load the decrypted mcm file into the xml object                              
                               doc.LoadXml(line);
                                     
@@ -560,7 +564,7 @@ namespace ConfigEditor
                               }
                               if(vg_user!=null)
                               {
-                                    path_string="//voice_gateway_username";
+                                    path_string="//voice_gateway_user";
                                     if(doc.SelectSingleNode(path_string)!=null)
                                     {
                                     
@@ -588,9 +592,9 @@ namespace ConfigEditor
                                     string hold1;
                                     hold1=doc.OuterXml;
                                     // The file is deleted first and then written again at the same
-                                    // full path by EncryptToFile.
+                                    // full path by SaveMCMFile.
                                     File_info.Delete();
-                                    my_interface.EncryptToFile(hold1,File_info.FullName);
+                                    my_linker.SaveMCMFile(doc,File_info.FullName);
                                     line=File_info.Name + " has been updated.\n";
                                     richTextBox1.AppendText(line);       
                                     

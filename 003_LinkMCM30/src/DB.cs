@@ -11,6 +11,7 @@ namespace LinkMCM30
 		protected DataTable table;
 		protected OdbcDataAdapter adapter;
 		protected LinkMCM mLinkMCM;
+		public string LogConnectionString;
 
 		/// <summary>
 		/// Only the session database is opened here; the log database stays unassigned until
@@ -57,6 +58,27 @@ namespace LinkMCM30
 			return null;
 		}
 
+		/// <summary>
+		/// The values fill the ? markers of sql in order.
+		/// </summary>
+		public int LogExecuteNonQuery(string sql, params string[] values)
+		{
+			return ExecuteNonQuery(LogDB, sql, values);
+		}
+
+		public int SessionExecuteNonQuery(string sql, params string[] values)
+		{
+			return ExecuteNonQuery(SessionDB, sql, values);
+		}
+
+		protected int ExecuteNonQuery(OdbcConnection connection, string sql, string[] values)
+		{
+			cmd = new OdbcCommand(sql, connection);
+			foreach (string value in values)
+				cmd.Parameters.Add(new OdbcParameter("", value));
+			return cmd.ExecuteNonQuery();
+		}
+
 
 
 		public string SessionExecuteScalar(string sql)
@@ -97,6 +119,7 @@ namespace LinkMCM30
 			  LogDB.ConnectionString = "Driver={SQL Server};Server=localhost;Database=" + speech_app_name + ";Uid=sa;Pwd=password;";
 			  else
 				  throw new Exception("Database server " + mLinkMCM.mDatabaseServer + " is not supported");
+			LogConnectionString = LogDB.ConnectionString;
 				
 			try
 			{

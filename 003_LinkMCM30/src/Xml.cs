@@ -158,24 +158,21 @@ namespace LinkMCM30
 					else
 					{
 						app_server_machine_name =  node.InnerText;
-						if(app_server_machine_name.Length > 0)
-							sb.Append(",'" + EscapeSqlText(app_server_machine_name) + "'");
+						sb.Append(",'" + EscapeSqlText(app_server_machine_name) + "'");
 					}
 					node = value_node.SelectSingleNode("app_server_user");
 					if(node == null) sb.Append(",''");
 					else
 					{
 						app_server_user = node.InnerText;
-						if(app_server_user.Length > 0)
-							sb.Append(",'" + EscapeSqlText(app_server_user) + "'");
+						sb.Append(",'" + EscapeSqlText(app_server_user) + "'");
 					}
 					node = value_node.SelectSingleNode("app_server_password");
 					if(node == null) sb.Append(",''");
 					else
 					{
 						app_server_password = node.InnerText;
-						if(app_server_password.Length > 0)
-							sb.Append(",'" + EscapeSqlText(app_server_password) + "'");
+						sb.Append(",'" + EscapeSqlText(app_server_password) + "'");
 					}
 					sb.Append(")");
 					
@@ -411,7 +408,6 @@ namespace LinkMCM30
 						grammar = grammar.Replace("&#xA;", "\n");
 						grammar = grammar.Replace("&#x9;", "\t");
 						grammar = grammar.Replace("\r","");
-						grammar = grammar.Replace("'", "''");
 						
 						// Update to generate dynamic grammar
 						if((language.ToLower() == "el-gr" || mLinkMCM.mDefaultLanguage.ToLower() == "el-gr") && (grammar_type == "literal" || grammar_type == "tag"))
@@ -563,18 +559,19 @@ namespace LinkMCM30
 								default:
 									break;
 							}
-							StreamWriter sw = File.CreateText(grammar_path);
+							StreamWriter sw = new StreamWriter(grammar_path, false, ext.ToLower()=="jsgf" ? Encoding.GetEncoding("iso-8859-7") : new UTF8Encoding(false));
 							sw.Write(sb.ToString());
 							sw.Close();
 							// The stored grammar becomes a relative reference starting with '/'.
 							// The orient step uses that leading slash to add the grammar base URL.
-							grammar = "/tag_and_literals/"+concept;
+							grammar = "/tags_and_literals/"+concept;
 							if(ext.ToLower() == "jsgf")
 								grammar += ".sjv";
 							else
 								grammar += ".grxml";
 						}
 						// END of dynamig grammar update
+						grammar = grammar.Replace("'", "''");
 						sb_recognition.Append(",'','" + grammar.Replace("\\", "\\\\") + "'");
 					}
 					node = recognition_node.SelectSingleNode("grammar_cache_duration");
@@ -733,7 +730,7 @@ namespace LinkMCM30
 					}
 					
 					node = prompt_node.SelectSingleNode("say_variable");
-					if(node != null && node.InnerText.Length > 0)
+					if(!has_prompt && node != null && node.InnerText.Length > 0)
 					{
 						has_prompt = true;
 						variable = node.InnerText;
@@ -913,7 +910,7 @@ namespace LinkMCM30
 					{
 						DataRow row = rows[0];
 						string grammar_type =  row["grammar_type"].ToString();
-						string grammar = row["grammar"].ToString();
+						string grammar = row["grammar"].ToString().Trim();
 						string recognition_language = row["recognition_language"].ToString();
 						if(grammar_type == "file")
 						{

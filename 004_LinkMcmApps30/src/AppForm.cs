@@ -161,6 +161,7 @@ namespace LinkMcmApps30
                     if (file.Name.EndsWith(".mcm")) 
                     {
                         ServerLicense oServerLicense = new ServerLicense();
+                        oServerLicense.Init(oBRANELOR);
                         // The licence check gets only the short file name, while Link below gets
                         // the full path.
                         if (!oServerLicense.IsServerLicenseOK(file.Name, "link"))

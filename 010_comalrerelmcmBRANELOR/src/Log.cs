@@ -201,17 +201,17 @@ namespace com.alrerel.mcm.BRANELOR
 				}
 				else if (mInterface.mNBest > 1)
 				{
-					int n = 1;
+					int n = 0;
 					foreach (string userInput in mInterface.mUserInput)
 					{
 						string sUserInput = userInput.Replace("'","''");
 						insert.Append(",'" + sUserInput + "'");
-						insert.Append("," + mInterface.mRecognitionConfidence[n].ToString());
+						insert.Append("," + mInterface.mRecognitionConfidence[n++].ToString());
 					}
 				}
-				for(int i = mInterface.mNBest; i < 5; i++)
-					insert.Append(",'',0");
 			}
+			for(int i = mInterface.mNBest; i < 5; i++)
+				insert.Append(",'',0");
 			
 			insert.Append("," + mInterface.mNNoVoiceInputs.ToString());
 			insert.Append("," + mInterface.mNNoGrammarMatches.ToString());

@@ -98,7 +98,7 @@ namespace com.alrerel.mcm.BRANELOR {
                 // Substring throws. The text before it selects record or transfer output.
                 int index = mInterface.mDialog.Name.IndexOf("(");
                 string dialogType = mInterface.mDialog.Name.Substring(0, index);
-                SerializableDV dvTransfer = null;
+                SerializableDV dvTransfer = dialogType == "transfercall" ? mInterface.mResponse.StringVars[0] : null;
                 if (mInterface.mRecognitionExists) {
                     sb.Append(recognition_exists);
                     sb.Append("<grammar_list>\n");
@@ -190,9 +190,9 @@ namespace com.alrerel.mcm.BRANELOR {
                                             string digit_length = "Digit" + k.ToString ();
                                             xml_tag = xml_tag.Replace ("<grammar/>", digit_length);
                                             xml_tag = xml_tag.Replace ("<grammar_type/>", "builtin");
-                                            sb.Append (xml_tag);
                                             if (k == 10)
                                                 break;
+                                            sb.Append (xml_tag);
                                             xml_tag = grammar;
                                         }
                                     }
@@ -212,9 +212,9 @@ namespace com.alrerel.mcm.BRANELOR {
                                     } else if (response_grammar == "dtmf") {
                                         for (int k = 1; k <= 10; k++) {
                                             xml_tag = xml_tag.Replace("<grammar/>", dtmfMSSHome + k.ToString() + ".grxml");
-                                            sb.Append(xml_tag);
                                             if (k == 10)
                                                 break;
+                                            sb.Append(xml_tag);
                                             xml_tag = dtmf_grammar;
                                         }
                                     }
@@ -286,7 +286,7 @@ namespace com.alrerel.mcm.BRANELOR {
                 // Record and transfer tags come after the grammar list, inside the closing tag.
                 if (dialogType == "record") {
                     sb.Append (record);
-                } else if (dialogType == "transfer_call") {
+                } else if (dialogType == "transfercall") {
                     // The outcome is set before the transfer tag is written. Hangup later sees
                     // this value and only chooses its comment text instead of raising
                     // caller_hangup.
@@ -367,7 +367,6 @@ namespace com.alrerel.mcm.BRANELOR {
 							NBestVar dv = (NBestVar) mInterface.mResponse.embeddedPromptVariables [i_prompt] [i_vars++];
 							retVal = dv.Values [i];
 							double conf = dv.RecognitionConfidences [i];
-							response += " " + retVal;
 						} else { // not nBest 
 							// get speech value
 							SerializableDV dv = (SerializableDV) mInterface.mResponse.embeddedPromptVariables [i_prompt] [i_vars++];
@@ -517,7 +516,8 @@ namespace com.alrerel.mcm.BRANELOR {
 			if (mInterface.mCallOutcome == null || mInterface.mCallOutcome.Length == 0)
 				mInterface.mCallOutcome = "internal error";
             mInterface.mLog.SessionAnalysis();
-			StringBuilder sb = new StringBuilder(ending);
+			StringBuilder sb = new StringBuilder(xml_header);
+			sb.Append(ending);
 			return sb.ToString();
 		}
 	}

@@ -200,7 +200,7 @@ namespace com.alrerel.mcm.BRANELOR
             
             string currValue=mDB.SessionExecuteScalar(query);
 
-            return(Convert.ToBoolean(currValue));
+            return currValue == "1";
         }
 
         public void SetValue(string app_name, string name, string variable_value)

@@ -662,14 +662,12 @@ namespace com.alrerel.mcm.BRANELOR {
                         else //if bridge
                             selectString = call_bridge;
 
-                        //If not using DTMF, xml edit the number in
-                        if (!mInterface.mUseECR) {
+                        //Edit the number in (the ECR block has no destination)
                             //The SIP requires the number not to be preceded with the tel:
                             if (mInterface.mPhoneNetwork == "sip")
                                 selectString = selectString.Replace("<destination/>", number);
                             else
                                 selectString = selectString.Replace("<destination/>", "tel:" + number);
-                        }
                     } //if
                     else //otherwise just disconnect ALWAYS SHOULD HAVE A VALID NUMBER THO
                         selectString = this.disconnect_block;
@@ -732,8 +730,8 @@ namespace com.alrerel.mcm.BRANELOR {
                     //There are two cases where grammar comes from session variable
                     //or literal has been overridden
                     if (recs.GrammarVariable != null && recs.GrammarVariable.Length > 0) {
-                        sdv = (com.alrerel.mcm.ScriptManagerCompiledCommon.SerializableDV)mInterface.mResponse.grammarVariable[mGrammarVarCounter];
-                        currGrammar = sdv.getVal();
+                        com.alrerel.mcm.ScriptManagerCompiledCommon.SerializableDV gdv = mInterface.mResponse.grammarVariable[mGrammarVarCounter];
+                        currGrammar = gdv.getVal();
                     } else
                         currGrammar = recs.Grammar;
                     //If its a special case of ignore_user_input
@@ -1013,6 +1011,7 @@ namespace com.alrerel.mcm.BRANELOR {
                             variableValue = nbv.Values[tempIndex];
                             double confidence = nbv.RecognitionConfidences[tempIndex];
                             returnString += AddVXMLPrompt(variableValue);
+                            continue;
                         } //if contains a '.'
                         //Its an n-best variable, but we only need the first item in the list.
                         else {
@@ -1252,7 +1251,7 @@ namespace com.alrerel.mcm.BRANELOR {
             string say = "Error in V X M L gateway. ";
             say += error_description;
             tempPrompt = tempPrompt.Replace("<string/>", say);
-            mInterface.mLog.AddTextToLog(temp);
+            mInterface.mLog.AddTextToLog(say);
             //set output to the context of the <block> element
             mOutput.Append(tempPrompt);
             mOutput.Append("</block>");

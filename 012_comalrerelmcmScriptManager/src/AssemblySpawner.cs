@@ -80,6 +80,7 @@ namespace com.alrerel.mcm.ScriptManager
                 object o = Activator.CreateInstance(type);
 
                 current_application_name = newAppName_lower;
+                assemblyPath = newAssemblyPath;
                 DialogVariableMap newDvm = mb.DVM;
                 
                 // Update dvm to preserve chained values

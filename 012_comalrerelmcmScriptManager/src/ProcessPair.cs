@@ -402,6 +402,17 @@ namespace com.alrerel.mcm.ScriptManager
                 leftStream = newStream;
                 newClient = null;
                 newStream = null;
+                if (savedRightRequest != null)
+                {
+                    // An action that arrived before this left: deliver it now
+                    newClient = rightClient;
+                    newStream = rightStream;
+                    rightClient = null;
+                    rightStream = null;
+                    rightRequest = savedRightRequest;
+                    savedRightRequest = null;
+                    return handleRightRequest();
+                }
                 return false;
             }
 
@@ -424,6 +435,16 @@ namespace com.alrerel.mcm.ScriptManager
                 rightInterrupt(rightRequest.SessionId);
                 rightDelivered = true;
                 return leftDelivered;
+            }
+
+            // DO_CHECK_FOR_INTERRUPT: not interrupted, so the script goes on
+            if (rightRequest.Action == Requester.VERB_DO_CHECK_FOR_INTERRUPT)
+            {
+                Serializer.serializeObject(newStream, rightResponse);
+                newClient.Close();
+                newClient = null;
+                newStream = null;
+                return false;
             }
 
             // DO_TELL

@@ -56,6 +56,8 @@ namespace com.alrerel.mcm.ScriptManager
                 Monitor.Exit(sessionIdToProcessPair);
 			}
 
+			// One request of a session at a time: both sides share the pair's fields
+			Monitor.Enter(pp);
 			pp.NewClient = RightClient;
 			pp.NewStream = RightStream;
 			pp.RightRequest = RightRequest;
@@ -68,6 +70,7 @@ namespace com.alrerel.mcm.ScriptManager
 				Monitor.Exit(sessionIdToProcessPair);
                 Logger.log("right killed pp for " + RightRequest.SessionId);
 			}
+			Monitor.Exit(pp);
 		}
 
 		public void handleLeftConnection(Object state)
@@ -98,6 +101,8 @@ namespace com.alrerel.mcm.ScriptManager
 				Monitor.Exit(sessionIdToProcessPair);
 			}
 
+			// One request of a session at a time: both sides share the pair's fields
+			Monitor.Enter(pp);
 			pp.NewClient = LeftClient;
 			pp.NewStream = LeftStream;
 			pp.LeftRequest = LeftRequest;
@@ -113,6 +118,7 @@ namespace com.alrerel.mcm.ScriptManager
 				Monitor.Exit(sessionIdToProcessPair);
                 Logger.log("left killed pp for " + LeftRequest.SessionId);
 			}
+			Monitor.Exit(pp);
 		}
 
 		public void doLeftConnections()

@@ -83,7 +83,7 @@ public class LeftRequestItem
 	{
 		get
 		{
-			return values[0];
+			return values == null ? null : values[0];
 		}
 		set
 		{

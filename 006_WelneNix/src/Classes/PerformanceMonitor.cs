@@ -55,13 +55,13 @@ namespace WelneNix.Classes
 			sessionValues = new Queue(MAX_MEASUREMENTS);
 
 			cpuCounter = new PerformanceCounter();
-			cpuCounter.MachineName = System.Environment.MachineName;
+			cpuCounter.MachineName = ".";
 			cpuCounter.CategoryName = "Processor";
 			cpuCounter.CounterName = "% Processor Time";
 			cpuCounter.InstanceName = "_Total";
 
 			memoryCounter = new PerformanceCounter();
-			memoryCounter.MachineName = System.Environment.MachineName;
+			memoryCounter.MachineName = ".";
 			memoryCounter.CategoryName = "Memory";
 			memoryCounter.CounterName = "Pages/sec";
 			

@@ -30,6 +30,7 @@ namespace Alrerel.Common
 
 			foreach (MCMPrompt prompt in dialog.Prompts)
 			{
+				if (prompt.SayTextParts.Count == 0) continue;
 				// The name is inserted into the XPath unescaped, so a name with an apostrophe
 				// breaks the query.
 				XmlNode existingNode = deltaFile.SelectSingleNode(string.Format("//metaphor_project/speech_application_list/application/prompt_list[name='{0}']", prompt.Name));
@@ -234,9 +235,9 @@ namespace Alrerel.Common
 		}
 
 		/// <summary>
-		/// Joins parts into one say string. Adjacent Text parts are separated by "| ", e.g. Text
-		/// "Hello", Text "world" gives "Hello | world"; a variable followed by punctuation gets no
-		/// space.
+		/// Joins parts into one say string. A Text or Punctuation part not followed by a variable is
+		/// separated by "| ", e.g. Text "Hello", Punctuation "," gives "Hello | ,"; a variable
+		/// followed by punctuation gets no space.
 		/// </summary>
 		private XmlNode CreateSayNode(XmlDocument deltaFile, ArrayList textParts, string nodeName)
 		{
@@ -252,7 +253,7 @@ namespace Alrerel.Common
 				{
 					sayText = sayText + textPart.Text + " ";
 					if (i < textParts.Count - 1)
-						if (((TextPart)textParts[i + 1]).Type == TextPartType.Text)
+						if (((TextPart)textParts[i + 1]).Type != TextPartType.Variable)
 							sayText += "| ";
 
 					continue;
@@ -260,6 +261,8 @@ namespace Alrerel.Common
 				else if (textPart.Type == TextPartType.Punctionation)
 				{
 					sayText = sayText + textPart.Text + " ";
+					if (i < textParts.Count - 1 && ((TextPart)textParts[i + 1]).Type != TextPartType.Variable)
+						sayText += "| ";
 					continue;
 				}
 				else if (textPart.Type == TextPartType.Variable)

@@ -66,8 +66,8 @@ namespace Alrerel.Common
 
 		public string FileTitle
 		{
-			// Everything after the last backslash; a path with no backslash is returned whole.
-			get{ return filePath.Substring(filePath.LastIndexOf("\\") + 1);}
+			// Everything after the last backslash or slash; a path with neither is returned whole.
+			get{ return filePath.Substring(filePath.LastIndexOfAny(new[] {'\\', '/'}) + 1);}
 		}
 
 		public string DefaultLanguage
@@ -81,9 +81,9 @@ namespace Alrerel.Common
 			get
 			{
 				if (defaultLanguage != null && defaultLanguage.Length > 0)
-					return String.Format("{0}\\{1}\\{2}", ConfigurationSettings.AppSettings[GetApplicationHome() + "MCMAudioRoot"], defaultLanguage, name);
+					return String.Format("{0}\\{1}\\{2}", GetApplicationHome() + ConfigurationSettings.AppSettings["MCMAudioRoot"], defaultLanguage, name);
 				else
-					return String.Format("{0}\\{1}", ConfigurationSettings.AppSettings[GetApplicationHome() + "MCMAudioRoot"], name);
+					return String.Format("{0}\\{1}", GetApplicationHome() + ConfigurationSettings.AppSettings["MCMAudioRoot"], name);
 			}
 		}
 
@@ -94,7 +94,7 @@ namespace Alrerel.Common
 
 		public string GetApplicationHome()
 		{
-			string path = "Software\\BribeNor\\MCM" + ConfigurationSettings.AppSettings["MCMVersion"];
+			string path = "Software\\Metaphor Solutions\\MCM" + ConfigurationSettings.AppSettings["MCMVersion"];
 			RegistryKey softwareKey = Registry.LocalMachine.OpenSubKey(path);
 			// Throws if the registry key or its Home value is absent; the trailing backslash is
 			// part of the settings key prefix built from it.

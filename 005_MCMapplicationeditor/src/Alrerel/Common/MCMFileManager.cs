@@ -203,8 +203,8 @@ namespace Alrerel.Common
         private static string CreateMCMFileName(string filename)
         {
             int end = filename.LastIndexOf(".");
-            int beginning = filename.LastIndexOf("\\");
-            // Extension and directory are both cut at the last '.' and the last backslash, so
+            int beginning = filename.LastIndexOfAny(new[] {'\\', '/'});
+            // Extension and directory are both cut at the last '.' and the last separator, so
             // "C:\apps\order_entry.mcm" gives "order_entry"; a name with no extension makes end
             // less than beginning and Substring throws.
             return filename.Substring(beginning + 1, end - beginning - 1);
@@ -212,7 +212,7 @@ namespace Alrerel.Common
 
         private static string GetApplicationHome()
         {
-            string registryKey = "Software\\BribeNor\\MCM" + ConfigurationSettings.AppSettings["MCMVersion"];
+            string registryKey = "Software\\Metaphor Solutions\\MCM" + ConfigurationSettings.AppSettings["MCMVersion"];
             RegistryKey key = Registry.LocalMachine.OpenSubKey(registryKey);
             // The install home comes from HKLM, under a key whose name ends with the MCMVersion
             // setting; the result always ends with a backslash.

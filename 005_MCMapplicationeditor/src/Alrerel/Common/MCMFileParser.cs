@@ -289,7 +289,7 @@ namespace Alrerel.Common
 			bool hasSayVariable = (promptNode.SelectSingleNode("name").InnerText.Length > 0) ? true : false;
 
 			MCMPrompt prompt = new MCMPrompt(name, displayName, mcmFile, hasSayVariable);
-			string sayPrompt = promptNode.SelectSingleNode("say").InnerText;
+			string sayPrompt = promptNode.SelectSingleNode("say")?.InnerText ?? "";
 			ArrayList sayTextParts = GenerateTextParts(sayPrompt); 
 			// Wav files must be attached before the parts are added, since AddSayTextPart stores
 			// the same objects.
@@ -367,10 +367,7 @@ namespace Alrerel.Common
 				}
 				else if (chars[i] == '|')
 				{
-					// The length stops one character before the "|", so the character just ahead
-					// of it is dropped, and a "|" at the very start makes the length -1 and
-					// throws.
-					string text = prompt.Substring(start, i - start - 1).Trim();
+					string text = prompt.Substring(start, i - start).Trim();
 					AddTextOrPunctuationPart(text, textParts);
 					start = i+1;
 				}

@@ -100,7 +100,7 @@ namespace MCM_application_editor.Classes
 		/// </summary>
 		public String GetApplicationHome()
 		{
-			String subkey = "Software\\Example Voice Works\\MCM" + ConfigurationSettings.AppSettings["MCMVersion"];
+			String subkey = "Software\\Metaphor Solutions\\MCM" + ConfigurationSettings.AppSettings["MCMVersion"];
 			RegistryKey regKey = Registry.LocalMachine.OpenSubKey(subkey);
 
 			return regKey.GetValue("Home").ToString() + "\\";

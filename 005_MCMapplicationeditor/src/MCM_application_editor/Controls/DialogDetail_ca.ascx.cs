@@ -171,7 +171,7 @@ namespace MCM_application_editor.Controls
 
 		String GetApplicationHome()
 		{
-			String subkey = "Software\\Example Voice Works\\MCM" + ConfigurationSettings.AppSettings["MCMVersion"];
+			String subkey = "Software\\Metaphor Solutions\\MCM" + ConfigurationSettings.AppSettings["MCMVersion"];
 			RegistryKey regKey = Registry.LocalMachine.OpenSubKey(subkey);
 
 			return regKey.GetValue("Home").ToString() + "\\";

@@ -173,7 +173,7 @@ public class UploadWavFile : System.Web.UI.Page
 	/// </summary>
 	private string GetApplicationHome()
 	{
-		string strRegKey = "Software\\Contoso Voice\\MCM" + ConfigurationSettings.AppSettings["MCMVersion"];
+		string strRegKey = "Software\\Metaphor Solutions\\MCM" + ConfigurationSettings.AppSettings["MCMVersion"];
 		RegistryKey rk = Registry.LocalMachine.OpenSubKey(strRegKey);
 		return rk.GetValue("Home").ToString() + "\\";
 	}

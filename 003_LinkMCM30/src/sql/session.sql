@@ -1,0 +1,11 @@
+-- Linker tables of the session database metaphor_sessions30 (the runtime's tables ship with 010).
+CREATE TABLE IF NOT EXISTS app_servers (
+  app_server_domain VARCHAR(255) NOT NULL DEFAULT '' PRIMARY KEY,
+  machine_name VARCHAR(255) NOT NULL DEFAULT '',
+  username VARCHAR(255) NOT NULL DEFAULT '',
+  password VARCHAR(255) NOT NULL DEFAULT ''
+) DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS call_log_databases (
+  application VARCHAR(128) NOT NULL DEFAULT '' PRIMARY KEY,
+  log_db_connection_string TEXT
+) DEFAULT CHARSET=utf8mb4;

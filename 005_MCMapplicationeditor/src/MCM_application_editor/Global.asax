@@ -1,0 +1,1 @@
+<%@ Application Language="C#" Inherits="MCM_application_editor.Global" %>

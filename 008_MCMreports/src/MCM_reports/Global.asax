@@ -1,0 +1,1 @@
+<%@ Application Inherits="MCM_reports.Global" %>

@@ -1,0 +1,18 @@
+using System;
+
+namespace com.alrerel.mcm.ScriptManagerCompiledCommon
+{
+	[Serializable]
+	public class RealVar : DialogVariable
+	{
+		public RealVar(string pName, string pCategory, string pValueType, bool pIsBusinessVariable, bool pIsDependentVariable)
+			: base(pName, pCategory, pValueType, pIsBusinessVariable, pIsDependentVariable)
+		{
+		}
+
+		public RealVar(string pName, string pCategory, string pValueType, bool pIsBusinessVariable, bool pIsDependentVariable, string pStringValueAudio)
+			: base(pName, pCategory, pValueType, pIsBusinessVariable, pIsDependentVariable, pStringValueAudio)
+		{
+		}
+	}
+}

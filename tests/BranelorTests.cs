@@ -1,0 +1,324 @@
+using System;
+using System.Collections;
+using System.Collections.Specialized;
+using System.Data.Odbc;
+using System.Diagnostics;
+using System.IO;
+using System.Text.RegularExpressions;
+using com.alrerel.mcm.BRANELOR;
+using com.alrerel.mcm.ScriptManagerClientCommon;
+using com.alrerel.mcm.ScriptManagerCompiledCommon;
+using Xunit;
+
+/// <summary>
+/// The sample compiled as application "branelor_test" into the home's production folder, and its
+/// application database made from the runtime's and the linker's application.sql, configured for html.
+/// </summary>
+public class BranelorFixture : IDisposable
+{
+	public const string App = "branelor_test";
+	public const string Server = "DRIVER={MySQL ODBC 3.51 Driver};SERVER=localhost;USER=root;PASSWORD=;OPTION=3;DATABASE=";
+	public static readonly string Production = "/srv/mcm30/applications/production/";
+
+	public BranelorFixture()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "branelor" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		File.Copy(Path.Combine(ScriptManagerFixture.Root, "sample", "sample.mcm"), Path.Combine(dir, App + ".mcm"));
+		var compiler = new MidaTec.MCMCompiler();
+		Assert.True(compiler.process(Path.Combine(dir, App + ".mcm"), true, true, true), string.Join("\n", compiler.Messages.ToArray()));
+		// A new file, not rewritten in place: a running script manager may hold the earlier one mapped
+		foreach (string f in new[] { ".dll", ".dll.mdb", ".cs" })
+		{
+			File.Delete(Production + App + f);
+			File.Copy(Path.Combine(dir, App + f), Production + App + f);
+		}
+		Directory.Delete(dir, true);
+		Sql("mysql", "DROP DATABASE IF EXISTS " + App);
+		Sql("mysql", "CREATE DATABASE " + App);
+		foreach (string part in new[] { "010_comalrerelmcmBRANELOR", "003_LinkMCM30" })
+			foreach (string statement in Regex.Replace(File.ReadAllText(Path.Combine(ScriptManagerFixture.Root, part, "src", "sql", "application.sql")), "--.*", "").Split(';'))
+				if (statement.Trim().Length > 0)
+					Sql(App, statement);
+		Sql(App, "INSERT INTO configuration (configuration, value) VALUES ('speech_interface_type','html'),('default_language','en-US'),"
+			+ "('call_log_type','session_turn_level'),('voice_gateway_server','voicegenie'),('text_to_speech_type','')");
+	}
+
+	public void Dispose()
+	{
+		Sql("mysql", "DROP DATABASE IF EXISTS " + App);
+		// Calls a failed test left open
+		Sql("metaphor_sessions30", "DELETE FROM current_dialog WHERE session_id IN (SELECT session_id FROM sessions WHERE application='" + App + "')");
+		Sql("metaphor_sessions30", "DELETE FROM sessions WHERE application='" + App + "'");
+		foreach (string f in new[] { ".dll", ".dll.mdb", ".cs" })
+			File.Delete(Production + App + f);
+	}
+
+	public static string Sql(string db, string sql)
+	{
+		using (var connection = new OdbcConnection(Server + db + ";"))
+		{
+			connection.Open();
+			return Convert.ToString(new OdbcCommand(sql, connection).ExecuteScalar());
+		}
+	}
+}
+
+// The runtime (010) from its turn methods behind the licence check, against the running script manager,
+// MariaDB and the compiled sample; then the output classes' branches on turns built here.
+[Collection("ScriptManager")]
+public class BranelorTests : IClassFixture<BranelorFixture>
+{
+	const string App = BranelorFixture.App;
+	const string Url = "http://localhost:8080/BRANELOR_html30/BRANELOR30.aspx";
+
+	static Interface New()
+	{
+		var i = new Interface();
+		i.mDatabaseServer = "mysql";
+		i.mDB.OpenSessionDatabase();
+		return i;
+	}
+
+	// A call begun behind the licence check in the given interface type; returns the first page.
+	static string Begin(string type, out string session, bool debug = false)
+	{
+		var i = New();
+		i.OpenApplication(App);
+		i.mSpeechInterfaceType = type;
+		i.mEnableHtmlDebug = debug;
+		i.mASP_URL = Url;
+		i.mSpeechUrlHome = "http://localhost:8080";
+		string page = i.BeginSession(App);
+		session = i.mSessionID;
+		return page;
+	}
+
+	// The next request of the call, as the page posts it.
+	static string Post(string session, params string[] fields)
+	{
+		var request = new NameValueCollection { { "session_id", session } };
+		for (int k = 0; k < fields.Length; k += 2)
+			request[fields[k]] = fields[k + 1];
+		return New().ProcessRequest(request, Url);
+	}
+
+	// One value from the application's call log, of the rows of one session
+	static string Log(string sql, string session) => BranelorFixture.Sql(App, sql + (sql.Contains("WHERE") ? " AND" : " WHERE") + " session_id='" + session + "'");
+
+	static string Sessions(string session) => BranelorFixture.Sql("metaphor_sessions30", "SELECT COUNT(*) FROM sessions WHERE session_id='" + session + "'");
+
+	[Fact]
+	public void StartPageRefusesWithoutLicence()
+	{
+		string page = New().ProcessRequest(new NameValueCollection { { "application", App } }, Url);
+		Assert.Contains("The MCM license file is not valid.", page);
+		Assert.DoesNotContain("<form", page);
+	}
+
+	[Fact]
+	public void LicenseCheckWritesNo()
+	{
+		string answer = Path.GetTempFileName();
+		var run = Process.Start(new ProcessStartInfo("mono", "002_MCMLicenseCheck/bin/MCMLicenseCheck.exe " + App + " " + answer)
+			{ WorkingDirectory = ScriptManagerFixture.Root, UseShellExecute = false });
+		run.WaitForExit();
+		Assert.Equal("no", File.ReadAllText(answer).Trim());
+		File.Delete(answer);
+	}
+
+	[Fact]
+	public void HtmlCallRunsTurnByTurnToItsEnd()
+	{
+		string page = Begin("html", out string s);
+		Assert.Contains("Welcome to the sample application.", page);
+		Assert.Contains("No grammars, just hit enter", page);
+		Assert.DoesNotContain("no_match", page);
+		Assert.Contains("Which city?", page = Post(s, "nbest", "1", "in1", ""));
+		Assert.Contains("Grammars: cities (literal)", page);
+		Assert.Contains("name=\"no_match\"", page);
+		Assert.Contains("Please say the name of a city.", Post(s, "no_match", "1"));
+		Assert.Contains("Sorry, I did not hear you.", Post(s, "no_input", "1"));
+		Assert.Contains("Please say the name of a city.", Post(s, "nbest", "1", "in1", ""));
+		Assert.Contains("Did you say boston ?", Post(s, "nbest", "1", "in1", "boston"));
+		Assert.Contains("Thank you for calling. Goodbye.", Post(s, "nbest", "1", "in1", "true"));
+		page = Post(s, "nbest", "1", "in1", "");
+		Assert.Contains("End", page);
+		Assert.DoesNotContain("<form", page);
+		Assert.Equal("0", Sessions(s));
+		Assert.Equal("completed", Log("SELECT call_outcome FROM call_sessions", s));
+		Assert.Equal("boston", Log("SELECT user_input0 FROM call_session_turns WHERE dialog_name='askfor(city)' AND n_best=1", s));
+	}
+
+	[Fact]
+	public void HtmlDebugWritesTheThreeFramesOfTheTurn()
+	{
+		string page = Begin("html", out string s, true);
+		string prefix = "/srv/mcm30/BRANELOR_html30/~" + s + "1MCM_";
+		Assert.Contains("src=\"~" + s + "1MCM_conversation.htm\"", page);
+		Assert.Contains("Welcome to the sample application.", File.ReadAllText(prefix + "conversation.htm"));
+		Assert.Contains("'branelor_test' application:", File.ReadAllText(prefix + "script_right_top_frame.htm"));
+		Assert.Contains("abort_dialog (string: system) = Let us try again later.", File.ReadAllText(prefix + "variables_right_bottom_frame.htm"));
+		Post(s, "hang_up", "1");
+		Assert.Equal("0", Sessions(s));
+	}
+
+	[Fact]
+	public void VxmlCallAnswersInputNoMatchAndHangUp()
+	{
+		string page = Begin("vxml2", out string s);
+		Assert.Contains("<prompt>Welcome to the sample application.</prompt>", page);
+		Assert.Contains("namelist=\"session_connect session_id\"", page);
+		page = Post(s);
+		Assert.Contains("<field name=\"script_request\">", page);
+		Assert.Contains("<item>new york</item>", page);
+		Assert.Contains("<prompt>Please say the name of a city.</prompt>", Post(s, "no_match", "1"));
+		page = Post(s, "hang_up", "1");
+		Assert.Contains("return from catch user hangup", page);
+		Assert.Contains("<disconnect/>", page);
+		Assert.Equal("0", Sessions(s));
+		Assert.Equal("caller hung up", Log("SELECT call_outcome FROM call_sessions", s));
+	}
+
+	[Fact]
+	public void SaltCallEndsAfterThreeNoInputs()
+	{
+		string page = Begin("salt", out string s);
+		Assert.Contains("<session_ID>" + s + "</session_ID>", page);
+		Assert.Contains("<![CDATA[ Welcome to the sample application.]]>", page);
+		page = Post(s, "nbest", "1", "in1", "");
+		Assert.Contains("<recognition_exists>true</recognition_exists>", page);
+		Assert.Contains("<item>chicago<tag>$._value=\"chicago\"</tag></item>", page);
+		Assert.Contains("Sorry, I did not hear you.", Post(s, "no_input", "1"));
+		Assert.Contains("Sorry, I did not hear you.", Post(s, "no_input", "1"));
+		Assert.Contains("<is_dialog_done>true</is_dialog_done>", Post(s, "no_input", "1"));
+		Assert.Equal("0", Sessions(s));
+		Assert.Equal("caller stopped talking", Log("SELECT call_outcome FROM call_sessions", s));
+	}
+
+	[Fact]
+	public void ErrorInTheScriptAnswersTheErrorPage()
+	{
+		Begin("vxml2", out string s);
+		Post(s);
+		// Two alternatives for the plain string variable city: the script throws
+		string page = Post(s, "nbest", "2", "in1", "boston", "in2", "austin", "conf1", "0.6", "conf2", "0.3");
+		Assert.Contains("Trying to assign NBest value to variable city", page);
+		Assert.Contains("<disconnect/>", page);
+		Assert.Equal("0", Sessions(s));
+		Assert.Equal("internal error", Log("SELECT call_outcome FROM call_sessions", s));
+	}
+
+	[Fact]
+	public void VariablesKeepValuesPerSession()
+	{
+		var i = New();
+		i.mVariable.mSessionID = Guid.NewGuid().ToString("N");
+		i.mVariable.SetValue(App, "confirmed", true);
+		Assert.True(i.mVariable.GetBoolValue(App, "confirmed"));
+		i.mVariable.SetValueAndAudio(App, "background_audio", "hold", "sounds/hold.wav");
+		i.mVariable.GetValueAndAudio(App, "background_audio", out string value, out string audio);
+		Assert.Equal("sounds/hold.wav", audio);
+		BranelorFixture.Sql("metaphor_sessions30", "DELETE FROM variable_list WHERE session_id='" + i.mVariable.mSessionID + "'");
+	}
+
+	// A turn built here: a prompt with embedded variables, as the script manager would answer it.
+	static Interface Turn(string type, string dialog, string say, params SerializableDV[] embedded)
+	{
+		var i = New();
+		i.OpenApplication(App);
+		i.mSessionID = i.mVariable.mSessionID = Guid.NewGuid().ToString("N");
+		i.mSpeechInterfaceType = type;
+		i.mDefaultLanguage = "en-US";
+		i.mSpeechUrlHome = "http://localhost:8080";
+		i.mOutput = File.ReadAllText(i.mApplicationHomePath + i.mHtml.CONVERSATION_HTML_TEMPLATE_FILE);
+		i.mDialog = new Dialog(dialog, "", new[] { new Prompt("p", say, new string[0], "", "", "", "", "", App) }, new Recognition[0], true, App);
+		i.mResponse = new LeftResponseItem { sayVariable = new SerializableDV[1], embeddedPromptVariables = new[] { new ArrayList(embedded) } };
+		return i;
+	}
+
+	static StringVar Var(string name, string category, string value)
+	{
+		var v = new StringVar(name, category, "string", true, false, "");
+		v.setVal(value);
+		return v;
+	}
+
+	[Fact]
+	public void CurrencyAndTelephoneAreFormattedInEveryOutput()
+	{
+		string say = "Pay (amount) from (phone)";
+		var amount = Var("amount", "currency", "12.5");
+		var phone = Var("phone", "telephone", "6175551234");
+		Assert.Contains("Pay 12.50 from 617-555-1234", Turn("html", "tell(p)", say, amount, phone).mHtml.SetOutput());
+		string vxml = Turn("vxml2", "tell(p)", say, amount, phone).mVxml.SetOutput();
+		Assert.Contains("<say-as type=\"currency\">12.50</say-as>", vxml);
+		Assert.Contains("6 1 7, 5 5 5, 1 2 3 4", vxml);
+		Assert.Contains("Pay 12.50 from 6 1 7, 5 5 5, 1 2 3 4", Turn("salt", "tell(p)", say, amount, phone).mMSS.SetOutput());
+	}
+
+	[Fact]
+	public void NBestValueIsSaidOnceAndEachConfidenceLogged()
+	{
+		var city = new NBestVar("city", "", "string", true, false) { Values = new[] { "boston", "austin" }, RecognitionConfidences = new[] { 0.6, 0.3 } };
+		var vxml = Turn("vxml2", "tell(p)", "You said (city.1)", city);
+		Assert.Equal(1, vxml.mVxml.SetOutput().Split(new[] { "austin" }, StringSplitOptions.None).Length - 1);
+		Assert.Equal("You said austin", vxml.mScriptTextResponse);
+		var salt = Turn("salt", "tell(p)", "You said (city.1)", city);
+		Assert.Contains("<![CDATA[ You said austin]]>", salt.mMSS.SetOutput());
+
+		// An n-best answer logs each alternative with its own confidence; a turn without input logs too
+		var i = Turn("vxml2", "askfor(city)", "");
+		i.mNBest = 2;
+		i.mUserInput = new[] { "boston", "austin" };
+		i.mRecognitionConfidence = new[] { 0.6, 0.3 };
+		i.mLog.AddSessionTurn();
+		Assert.Equal("0.6 0.3", Log("SELECT CONCAT(recognition_confidence0,' ',recognition_confidence1) FROM call_session_turns", i.mSessionID));
+		i.mNBest = 0;
+		i.mUserInput = new string[0];
+		i.mLog.AddSessionTurn();
+		Assert.Equal("2", Log("SELECT COUNT(*) FROM call_session_turns", i.mSessionID));
+	}
+
+	// A transfer turn as the runtime maps doTransferCall
+	static Interface Transfer(string type, string number)
+	{
+		var i = Turn(type, "transfercall(" + number + ")", "Transferring the call to " + number);
+		i.mResponse.StringVars = new[] { Var("phone", "", number) };
+		return i;
+	}
+
+	[Fact]
+	public void TransferPagesDialTheNumberAndTheHangupClosesTheCall()
+	{
+		var vxml = Transfer("vxml2", "617-555-1234");
+		vxml.mPhoneNetwork = "pstn";
+		Assert.Contains("dest=\"tel:6175551234\"", vxml.mVxml.SetOutput());
+		Assert.Equal("application abort transferred", vxml.mCallOutcome);
+		var sip = Transfer("vxml2", "6175551234");
+		sip.mPhoneNetwork = "sip";
+		sip.mUseECR = true;
+		Assert.Contains("dest=\"6175551234\"", sip.mVxml.SetOutput());
+		var salt = Transfer("salt", "617 555-1234");
+		Assert.Contains("<transfer_call>6175551234</transfer_call>", salt.mMSS.SetOutput());
+		Assert.Contains("return from phone transfer hangup", salt.mMSS.Hangup());
+		Assert.Contains("Transferring the call to 6175551234", Transfer("html", "6175551234").mHtml.SetOutput());
+
+		vxml.mCallLogType = "all";
+		string hangup = vxml.mVxml.Hangup();
+		Assert.Contains("return from phone transfer hangup", hangup);
+		Assert.Contains("<disconnect/>", hangup);
+		Assert.Equal("1", Log("SELECT COUNT(*) FROM call_session_turns", vxml.mSessionID));
+	}
+
+	[Fact]
+	public void SaltDigitsGrammarListsEachLengthOnce()
+	{
+		var i = Turn("salt", "askfor(pin)", "Your pin?");
+		i.mRecognitionExists = true;
+		i.mDialog = new Dialog("askfor(pin)", "", i.mDialog.Prompts, new[] { new Recognition("pin", "", "default", "static", "srgs", "builtin", "", "digits", "") }, true, App);
+		string page = i.mMSS.SetOutput();
+		Assert.Equal(1, page.Split(new[] { "Digit10" }, StringSplitOptions.None).Length - 1);
+		Assert.Contains("Digit1]]>", page);
+	}
+}
