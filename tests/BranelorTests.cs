@@ -16,42 +16,53 @@ using Xunit;
 /// </summary>
 public class BranelorFixture : IDisposable
 {
-	public const string App = "branelor_test";
+	public const string App = "branelor_test", RecordApp = "branelor_record";
 	public const string Server = "DRIVER={MySQL ODBC 3.51 Driver};SERVER=localhost;USER=root;PASSWORD=;OPTION=3;DATABASE=";
 	public static readonly string Production = "/srv/mcm30/applications/production/";
 
 	public BranelorFixture()
 	{
+		string sample = File.ReadAllText(Path.Combine(ScriptManagerFixture.Root, "sample", "sample.mcm"));
+		Load(App, sample);
+		// The same application whose start records the city without a prompt and tells it back
+		Load(RecordApp, sample.Replace("[prompt]Tell(greeting);", "Record(city);\n\tTell(CreatePromptFromVariable(city));"));
+	}
+
+	static void Load(string app, string mcm)
+	{
 		string dir = Path.Combine(Path.GetTempPath(), "branelor" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dir);
-		File.Copy(Path.Combine(ScriptManagerFixture.Root, "sample", "sample.mcm"), Path.Combine(dir, App + ".mcm"));
+		File.WriteAllText(Path.Combine(dir, app + ".mcm"), mcm);
 		var compiler = new MidaTec.MCMCompiler();
-		Assert.True(compiler.process(Path.Combine(dir, App + ".mcm"), true, true, true), string.Join("\n", compiler.Messages.ToArray()));
+		Assert.True(compiler.process(Path.Combine(dir, app + ".mcm"), true, true, true), string.Join("\n", compiler.Messages.ToArray()));
 		// A new file, not rewritten in place: a running script manager may hold the earlier one mapped
 		foreach (string f in new[] { ".dll", ".dll.mdb", ".cs" })
 		{
-			File.Delete(Production + App + f);
-			File.Copy(Path.Combine(dir, App + f), Production + App + f);
+			File.Delete(Production + app + f);
+			File.Copy(Path.Combine(dir, app + f), Production + app + f);
 		}
 		Directory.Delete(dir, true);
-		Sql("mysql", "DROP DATABASE IF EXISTS " + App);
-		Sql("mysql", "CREATE DATABASE " + App);
+		Sql("mysql", "DROP DATABASE IF EXISTS " + app);
+		Sql("mysql", "CREATE DATABASE " + app);
 		foreach (string part in new[] { "010_comalrerelmcmBRANELOR", "003_LinkMCM30" })
 			foreach (string statement in Regex.Replace(File.ReadAllText(Path.Combine(ScriptManagerFixture.Root, part, "src", "sql", "application.sql")), "--.*", "").Split(';'))
 				if (statement.Trim().Length > 0)
-					Sql(App, statement);
-		Sql(App, "INSERT INTO configuration (configuration, value) VALUES ('speech_interface_type','html'),('default_language','en-US'),"
+					Sql(app, statement);
+		Sql(app, "INSERT INTO configuration (configuration, value) VALUES ('speech_interface_type','html'),('default_language','en-US'),"
 			+ "('call_log_type','session_turn_level'),('voice_gateway_server','voicegenie'),('text_to_speech_type','')");
 	}
 
 	public void Dispose()
 	{
-		Sql("mysql", "DROP DATABASE IF EXISTS " + App);
-		// Calls a failed test left open
-		Sql("metaphor_sessions30", "DELETE FROM current_dialog WHERE session_id IN (SELECT session_id FROM sessions WHERE application='" + App + "')");
-		Sql("metaphor_sessions30", "DELETE FROM sessions WHERE application='" + App + "'");
-		foreach (string f in new[] { ".dll", ".dll.mdb", ".cs" })
-			File.Delete(Production + App + f);
+		foreach (string app in new[] { App, RecordApp })
+		{
+			Sql("mysql", "DROP DATABASE IF EXISTS " + app);
+			// Calls a failed test left open
+			Sql("metaphor_sessions30", "DELETE FROM current_dialog WHERE session_id IN (SELECT session_id FROM sessions WHERE application='" + app + "')");
+			Sql("metaphor_sessions30", "DELETE FROM sessions WHERE application='" + app + "'");
+			foreach (string f in new[] { ".dll", ".dll.mdb", ".cs" })
+				File.Delete(Production + app + f);
+		}
 	}
 
 	public static string Sql(string db, string sql)
@@ -81,15 +92,15 @@ public class BranelorTests : IClassFixture<BranelorFixture>
 	}
 
 	// A call begun behind the licence check in the given interface type; returns the first page.
-	static string Begin(string type, out string session, bool debug = false)
+	static string Begin(string type, out string session, bool debug = false, string app = App)
 	{
 		var i = New();
-		i.OpenApplication(App);
+		i.OpenApplication(app);
 		i.mSpeechInterfaceType = type;
 		i.mEnableHtmlDebug = debug;
 		i.mASP_URL = Url;
 		i.mSpeechUrlHome = "http://localhost:8080";
-		string page = i.BeginSession(App);
+		string page = i.BeginSession(app);
 		session = i.mSessionID;
 		return page;
 	}
@@ -207,6 +218,20 @@ public class BranelorTests : IClassFixture<BranelorFixture>
 		Assert.Contains("<disconnect/>", page);
 		Assert.Equal("0", Sessions(s));
 		Assert.Equal("internal error", Log("SELECT call_outcome FROM call_sessions", s));
+	}
+
+	[Fact]
+	public void RecordWithoutPromptTakesTheRecordingAndGoesOn()
+	{
+		string page = Begin("html", out string s, app: BranelorFixture.RecordApp);
+		Assert.Contains("<form", page);
+		Assert.Contains("my recording", Post(s, "in1", "my recording"));
+		Post(s, "hang_up", "1");
+		page = Begin("vxml2", out s, app: BranelorFixture.RecordApp);
+		Assert.Contains("save_record_subdialog", page);
+		Assert.Contains("<audio src=\"http://localhost:8080/audio/rec1.wav\">", Post(s, "audio_file_name", "rec1.wav"));
+		Post(s, "hang_up", "1");
+		Assert.Equal("0", Sessions(s));
 	}
 
 	[Fact]

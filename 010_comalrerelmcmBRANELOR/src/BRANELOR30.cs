@@ -644,7 +644,7 @@ namespace com.alrerel.mcm.BRANELOR
 			// Trimming keeps a leading space from yielding an empty first token, which would end
 			// the loop before any output.
 			RawResponse = RawResponse.Trim();
-			HTMLResponse			= null;
+			HTMLResponse			= "";
 			char [] all_delims			= "|() ".ToCharArray();
 			String token;
 			bool _parentheses = false;

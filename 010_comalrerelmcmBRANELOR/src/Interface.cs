@@ -382,6 +382,12 @@ namespace com.alrerel.mcm.BRANELOR
 			else if (mAction == "doTell" || mAction == "doRecord")
 			{
 				string _kind = mAction == "doTell" ? "tell(" : "record(";
+				if (_response.PROMPT == null)
+				{
+					// Record(variable) sends no prompt: nothing is played before the recording
+					_response.PROMPT = new Prompt("", "", new string[0], "", "", "", "", "", _app);
+					_response.sayVariable = new SerializableDV[1];
+				}
 				mDialog = new Dialog(_kind + _response.PROMPT.Name + ")", "", new Prompt[] { _response.PROMPT }, new Recognition[0], true, _app);
 			}
 			else if (mAction == "doTransferCall" || mAction == "doCallBridge")

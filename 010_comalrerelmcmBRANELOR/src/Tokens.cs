@@ -25,7 +25,7 @@ namespace com.alrerel.mcm.BRANELOR
 			{
 				change = false;
 				if (0 == buffer.Length)
-					return null;
+					return "";
 				int index = position;
 				int nextsep = buffer.IndexOfAny(separators, index);
 				if (index == nextsep)
