@@ -140,13 +140,13 @@ public class LinkerTests : IDisposable
 		Assert.Matches("<result>ok</result>\\s*</metaphor_project_linker>\nDone.]", output);
 	}
 
-	// Without a licence the first file's check throws (WinForms shows it) and nothing is linked.
+	// Without a licence the first file's check refuses in the log and nothing is linked.
 	[Fact]
 	public void LinkMcmDirectoryButtonRefusesWithoutLicence()
 	{
 		Sample("linkerdir");
 		string output = Click("LinkMcmApps30.AppForm, LinkMcmApps30", "LinkMcmDirectoryButton_Click", "LogTextBox", dir);
-		Assert.Contains("[The MCM license file is not valid.", output);
+		Assert.EndsWith("[Invalid MCM license.\nDone.]", output);
 		Assert.False(File.Exists(Path.Combine(dir, "linkerdir.dll")));
 	}
 

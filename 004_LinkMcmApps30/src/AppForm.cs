@@ -34,6 +34,7 @@ namespace LinkMcmApps30
 
             oLinkMCM = new LinkMCM30.LinkMCM();
             oBRANELOR = new com.alrerel.mcm.BRANELOR.Interface();
+            oBRANELOR.mSpeechInterfaceType = "html";
 		}
 
 		protected override void Dispose( bool disposing )
