@@ -11,7 +11,8 @@ using Xunit;
 public class LinkerTests : IDisposable
 {
 	const string Server = "DRIVER={MySQL ODBC 3.51 Driver};SERVER=localhost;USER=root;PASSWORD=;OPTION=3;DATABASE=";
-	readonly string dir = Path.Combine(Path.GetTempPath(), "link" + Guid.NewGuid().ToString("N"));
+	// Under the home folder: Mono's folder dialog picks a folder there, not one under /tmp
+	readonly string dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "link" + Guid.NewGuid().ToString("N"));
 	readonly List<string> apps = new List<string>();
 
 	public LinkerTests() => Directory.CreateDirectory(dir);
