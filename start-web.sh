@@ -21,6 +21,7 @@ location $vpath/ {
 }
 CONF
 pkill -f "fastcgi-mono-server4.exe.*tcp:127.0.0.1:$fport" || true
+for i in $(seq 30); do [ -z "$(ss -Hltn "sport = :$fport")" ] && break; sleep 0.5; done
 MONO_IOMAP=all LANG=C.UTF-8 nohup fastcgi-mono-server4 /applications=$vpath:$root/ \
   /socket=tcp:127.0.0.1:$fport /printlog=true > /tmp/fastcgi$name.log 2>&1 &
 if pgrep -x nginx >/dev/null; then nginx -s reload; else nginx; fi

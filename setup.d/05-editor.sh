@@ -5,7 +5,7 @@ set -e
 mariadb < "$REPO/005_MCMapplicationeditor/sql/mcm_editor.sql"
 mkdir -p "$MCM_HOME"/applications/production "$MCM_HOME"/applications/development "$MCM_HOME"/audio \
   "$MCM_HOME"/editor/temp_wav "$MCM_HOME"/editor/delta "$MCM_HOME"/recordings
-[ -e "$MCM_HOME/applications/sample.mcm" ] || [ ! -e "$REPO/sample/sample.mcm" ] || cp "$REPO/sample/sample.mcm" "$MCM_HOME/applications/"
+[ -e "$MCM_HOME/applications/production/sample.mcm" ] || [ ! -e "$REPO/sample/sample.mcm" ] || cp "$REPO/sample/sample.mcm" "$MCM_HOME/applications/production/"
 mkdir -p "$REPO/005_MCMapplicationeditor/src/MCM_application_editor/bin"
 ln -sfn "$REPO/005_MCMapplicationeditor/src/MCM_application_editor" "$MCM_HOME/MCM_application_editor"
 mkdir -p /etc/nginx/mcm.d

@@ -2,9 +2,12 @@ using System;
 using System.Collections;
 using System.Collections.Specialized;
 using System.Data.Odbc;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Web.Configuration;
 using System.Xml;
 using Alrerel.Common;
@@ -293,5 +296,61 @@ public class EditorTests : IDisposable
 		var variable = (MCMBusinessVariable)variables.Cast<object>().Single();
 		Assert.Equal("a b|none|Integer|5", string.Join("|", variable.DisplayName, variable.Category, variable.VariableType, variable.Value));
 		Assert.Throws<ApplicationException>(() => Parse("<variable_list><variable><name>d</name><category>x</category><value_type>date</value_type><is_business_variable>true</is_business_variable></variable></variable_list>", Variables));
+	}
+}
+
+// The editor served by start-web.sh, as a browser uses it: a business variable of the sample recorded by
+// phone three times in a row against the phone-recording stand-in (stubs/PhoneRecording).
+public class RecordPromptTests : IDisposable
+{
+	const string Pages = "http://localhost:8080/MCM_application_editor/Pages/";
+	readonly CookieContainer cookies = new CookieContainer();
+	readonly Process recorder;
+
+	public RecordPromptTests()
+	{
+		PlaceCallStandIn.Bash("bash start-web.sh /MCM_application_editor /srv/mcm30/MCM_application_editor 9005");
+		recorder = Process.Start(new ProcessStartInfo("mono", "stubs/PhoneRecording/bin/PhoneRecording.exe")
+			{ WorkingDirectory = ScriptManagerFixture.Root, UseShellExecute = false, RedirectStandardOutput = true });
+		recorder.StandardOutput.ReadLine();
+	}
+
+	public void Dispose()
+	{
+		recorder.Kill();
+		PlaceCallStandIn.Bash("kill $(pgrep -f 'fastcgi-mono-server4.exe.*tcp:127.0.0.1:9005')");
+	}
+
+	string Http(string page, string form = null)
+	{
+		var request = (HttpWebRequest)WebRequest.Create(Pages + page);
+		request.CookieContainer = cookies;
+		request.Timeout = 70000;
+		if (form != null)
+		{
+			request.Method = "POST";
+			request.ContentType = "application/x-www-form-urlencoded";
+			using (var writer = new StreamWriter(request.GetRequestStream()))
+				writer.Write(form);
+		}
+		using (WebResponse response = request.GetResponse())
+			return new StreamReader(response.GetResponseStream()).ReadToEnd();
+	}
+
+	static string Field(string page, string name) =>
+		name + "=" + Uri.EscapeDataString(Regex.Match(page, "name=\"" + name + "\"[^>]*value=\"([^\"]*)\"").Groups[1].Value);
+
+	[Fact]
+	public void ThreePhoneRecordingsInARowAreSaved()
+	{
+		string id = Regex.Match(Http("ManageApplications.aspx"), "<option value=\"(\\d+)\">sample<").Groups[1].Value;
+		string tree = Http("MCM_application_tree_ca.aspx?McmFileId=" + id + "&ShowInternalFunctions=false");
+		Http("mcm_variable_detail.aspx?id=" + Regex.Match(tree, "mcm_variable_detail.aspx\\?Id=(\\d+)").Groups[1].Value);
+		for (int n = 0; n < 3; n++)
+		{
+			string page = Http("RecordPrompt.aspx?ElementType=5");
+			string form = string.Join("&", Field(page, "__VIEWSTATE"), Field(page, "__EVENTVALIDATION"), Field(page, "bCallMe"), "tbPhone=555-1234");
+			Assert.Contains("The phone recording has been saved.", Http("RecordPrompt.aspx?ElementType=5", form));
+		}
 	}
 }

@@ -24,7 +24,7 @@ public class PlaceCallStandIn : IDisposable
 		if (started) Bash("kill $(pgrep -f 'fastcgi-mono-server4.exe.*tcp:127.0.0.1:9007')");
 	}
 
-	static void Bash(string command)
+	public static void Bash(string command)
 	{
 		string repo = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(PlaceCallStandIn).Assembly.Location), "../.."));
 		var info = new ProcessStartInfo("bash", "-c \"" + command + "\"") { WorkingDirectory = repo, UseShellExecute = false };

@@ -123,14 +123,17 @@ namespace MCM_application_editor.Pages {
 				webResponse = (HttpWebResponse)request.GetResponse();
 			}
 			catch(Exception ex) {
+				(ex as WebException)?.Response?.Close();
 				UpdateClient(string.Format("An unexpected error was encountered initiating the phone call: <br/><br/>{0}", ex.Message), true);
 				Response.End();
 			}
 
 			if(webResponse.StatusCode != HttpStatusCode.OK) {
 				UpdateClient(string.Format("An error was encountered sending the request.  An invalid HTTP Status Code was returned.  The code was {0}:{1}", webResponse.StatusCode.ToString(), webResponse.StatusDescription), true);
+				webResponse.Close();
 				Response.End();
 			}
+			webResponse.Close();
 
 			UpdateClient("You should be receiving a phone call to record the new prompt shortly.");
 			string phoneNumber = GetPhoneNumber();
