@@ -20,6 +20,8 @@ public class DashboardReportsFixture : IDisposable
 {
 	public DashboardReportsFixture()
 	{
+		// Until HttpRuntime is up, each read of the settings gives a fresh copy and a setting made in one is lost.
+		System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(HttpRuntime).TypeHandle);
 		string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../.."));
 		foreach (string db in new[] { "drtest_sessions", "drtest_app" })
 		{
@@ -138,6 +140,20 @@ public class DashboardReportsTests : IClassFixture<DashboardReportsFixture>, IDi
 		Assert.Equal(2, PerformanceMonitor.GetNumberOfSessions());
 	}
 
+	[Fact]
+	public void SamplingGoesOnWhileTheSessionsDatabaseCannotBeRead()
+	{
+		foreach (string q in new[] { "cpuValues", "memoryValues", "sessionValues" })
+			Field(typeof(PerformanceMonitor), q).SetValue(null, new System.Collections.Queue());
+		Field(typeof(PerformanceMonitor), "cpuCounter").SetValue(null, new PerformanceCounter("Processor", "% Processor Time", "_Total"));
+		Field(typeof(PerformanceMonitor), "memoryCounter").SetValue(null, new PerformanceCounter("Memory", "Pages/sec"));
+		Setting("ConnectionString", Dsn + "drtest_missing;");
+		typeof(PerformanceMonitor).GetMethod("GatherStatistics", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { null });
+		Assert.Single(PerformanceMonitor.CPUUtilization);
+		Assert.Empty(PerformanceMonitor.SessionUtilization);
+		PerformanceMonitor.Destroy();
+	}
+
 	DashboardHeader Header()
 	{
 		var h = Control<DashboardHeader>(("tbRefreshRate", new TextBox()), ("ddDatabase", new DropDownList()), ("ddLogLevel", new DropDownList()),
@@ -165,6 +181,17 @@ public class DashboardReportsTests : IClassFixture<DashboardReportsFixture>, IDi
 		Assert.Equal("session_turn_level", ((DropDownList)Get(h, "ddLogLevel")).SelectedValue);
 		Assert.True(((DropDownList)Get(h, "ddLogLevel")).Visible);
 		Assert.Null(context.Response.RedirectLocation);
+	}
+
+	[Fact]
+	public void ChoosingAnAppServerOpensItWithItsAccountEscapedInTheAddress()
+	{
+		Dashboard("INSERT INTO app_servers (app_server_domain, username, password) VALUES ('host2', 'ops', 'p@ss:1')");
+		var h = Header();
+		Call(h, "Page_Load", null, EventArgs.Empty);
+		((DropDownList)Get(h, "ddAppServers")).SelectedValue = "host2";
+		Call(h, "ddAppServers_SelectedIndexChanged", null, EventArgs.Empty);
+		Assert.Contains("top.location.href = 'http://ops:p%40ss%3A1@host2/", (string)Get(Get(h.Page.ClientScript, "startupScriptBlocks"), "Script"));
 	}
 
 	[Theory]
@@ -326,6 +353,24 @@ public class DashboardReportsTests : IClassFixture<DashboardReportsFixture>, IDi
 		Seconds(new DateTime(2005, 3, 8, 23, 59, 59), r.EndDateValue);
 	}
 
+	[Fact]
+	public void DateRangeTakesTheDaylightSavingOffsetOfEachDate()
+	{
+		string tz = Environment.GetEnvironmentVariable("TZ");
+		Environment.SetEnvironmentVariable("TZ", "America/New_York");
+		TimeZoneInfo.ClearCachedData();
+		try
+		{
+			var r = Range("1/15/2026", "7/15/2026");
+			Assert.Equal(new[] { 1768453200.0, 1784174340.0 }, new[] { Math.Round(r.StartDateValue), Math.Round(r.EndDateValue) });
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("TZ", tz);
+			TimeZoneInfo.ClearCachedData();
+		}
+	}
+
 	[Theory]
 	[InlineData("13/5/2005", "12/5/2005")]
 	[InlineData("2/30/2005", "2/28/2005")]
@@ -390,5 +435,23 @@ public class DashboardReportsTests : IClassFixture<DashboardReportsFixture>, IDi
 		page = Report<MCM_reports.EventStatistics>("mysql", "3/7/2026", "3/7/2026");
 		Call(page, "btnPreviewReport_Click", null, EventArgs.Empty);
 		Assert.Equal("mysql holds no call log.", ((Label)Get(page, "Message")).Text);
+	}
+
+	// A database that is gone; the configured account, which the server refuses.
+	[Theory]
+	[InlineData("drtest_missing", "USER=root")]
+	[InlineData("drtest_app", "USER=drtest_nobody")]
+	public void AnApplicationThatCannotBeOpenedIsShownUnavailable(string app, string user)
+	{
+		Page[] reports = { Report<MCM_reports.EventStatistics>(app, "3/7/2026", "3/7/2026"), Report<MCM_reports.WebForm1>(app, "3/7/2026", "3/7/2026") };
+		Setting("ConnectionString", (Dsn + "metaphor_sessions30;").Replace("USER=root", user));
+		foreach (Page page in reports)
+		{
+			Call(page, "btnPreviewReport_Click", null, EventArgs.Empty);
+			Assert.Equal(app + " application log is currently unavailable.", ((Label)Get(page, "Message")).Text);
+		}
+		var apps = (AppDropDown)Get(reports[0], "apdAppDropDown");
+		Call(apps, "ddlApp_SelectedIndexChanged", null, EventArgs.Empty);
+		Assert.Equal("", apps.Value);
 	}
 }

@@ -50,9 +50,9 @@ namespace WelneNix.Classes
 		
 		public static void Init()
 		{
-			cpuValues = new Queue(MAX_MEASUREMENTS);
-			memoryValues = new Queue(MAX_MEASUREMENTS);
-			sessionValues = new Queue(MAX_MEASUREMENTS);
+			cpuValues = Queue.Synchronized(new Queue(MAX_MEASUREMENTS));
+			memoryValues = Queue.Synchronized(new Queue(MAX_MEASUREMENTS));
+			sessionValues = Queue.Synchronized(new Queue(MAX_MEASUREMENTS));
 
 			cpuCounter = new PerformanceCounter();
 			cpuCounter.MachineName = ".";
@@ -78,6 +78,8 @@ namespace WelneNix.Classes
 		
 		public static void Destroy()
 		{
+			if(PerformanceMonitor.timer != null)
+				PerformanceMonitor.timer.Dispose();
 			PerformanceMonitor.timer = null;
 			
 			PerformanceMonitor.cpuCounter = null;
@@ -116,8 +118,15 @@ namespace WelneNix.Classes
 						sessionValues.Dequeue();
 					}
 				}
-				int numSessions = GetNumberOfSessions();
-				sessionValues.Enqueue(numSessions);
+				try
+				{
+					int numSessions = GetNumberOfSessions();
+					sessionValues.Enqueue(numSessions);
+				}
+				catch(Exception)
+				{
+					// no sample while the sessions database cannot be read
+				}
 			}
 			else
 			{

@@ -90,6 +90,8 @@ namespace WelneNix.Controls
 
 		private void bSetRefresh_Click(object sender, System.EventArgs e)
 		{
+			if(!Page.IsValid)
+				return;
 			Session[Constants.Tokens.REFRESH_RATE] = tbRefreshRate.Text;
 			
 			// need to refresh the detail frame also
@@ -174,7 +176,7 @@ namespace WelneNix.Controls
 				string sql = string.Format("select username, password from app_servers where app_server_domain='{0}'", ddAppServers.SelectedValue.Replace("'", "''"));
 				DataSet ds = OdbcHelper.ExecuteDataset(ConfigurationSettings.AppSettings["ConnectionString"], sql);
 
-				this.Page.RegisterStartupScript("startup", string.Format("<SCRIPT language=\"javascript\">top.location.href = 'http://{0}:{1}@{2}/{3}';</SCRIPT>", ds.Tables[0].Rows[0][0].ToString(), ds.Tables[0].Rows[0][1].ToString(), ddAppServers.SelectedValue, ConfigurationSettings.AppSettings["HomeURL"]));     
+				this.Page.RegisterStartupScript("startup", string.Format("<SCRIPT language=\"javascript\">top.location.href = 'http://{0}:{1}@{2}/{3}';</SCRIPT>", Uri.EscapeDataString(ds.Tables[0].Rows[0][0].ToString()), Uri.EscapeDataString(ds.Tables[0].Rows[0][1].ToString()), ddAppServers.SelectedValue, ConfigurationSettings.AppSettings["HomeURL"]));     
 			}
 			catch(Exception ex)
 			{

@@ -14,7 +14,7 @@ namespace WelneNix.Pages
 
 		private void Page_Load(object sender, System.EventArgs e)
 		{
-			lErrorMessage.Text = Server.HtmlEncode(Request.QueryString[WelneNix.Constants.Tokens.ERROR_MESSAGE]).Replace("\r\n","<br>");
+			lErrorMessage.Text = Server.HtmlEncode(Request.QueryString[WelneNix.Constants.Tokens.ERROR_MESSAGE] ?? string.Empty).Replace("\r\n","<br>");
 		}
 
 		#region Web Form Designer generated code

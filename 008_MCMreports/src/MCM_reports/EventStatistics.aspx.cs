@@ -163,8 +163,9 @@ namespace MCM_reports
 		private bool OpenDatabase(string dsn)
 		{
 			DB = new OdbcConnection();
-			// The chosen name is quoted so it cannot add extra keys to the connection string.
-			DB.ConnectionString ="DRIVER={MySQL ODBC 3.51 Driver};SERVER=localhost;USER=root;PASSWORD=;OPTION=3;DATABASE=" + QuoteOdbcValue(dsn) + ";";
+			// The configured ConnectionString, with the chosen name in place of metaphor_sessions30. The
+			// name is quoted so it cannot add extra keys to the connection string.
+			DB.ConnectionString = ConfigurationSettings.AppSettings["ConnectionString"].Replace("metaphor_sessions30", QuoteOdbcValue(dsn));
 
 			try
 			{
@@ -172,9 +173,16 @@ namespace MCM_reports
 			}
 			catch(System.Exception e)
 			{
-				OdbcCommand cmd = new OdbcCommand("INSERT INTO event_log SET date_time=NOW(),event=?",DB);
-				cmd.Parameters.Add("event", OdbcType.VarChar).Value = "Error: Failed to connect to data source: "+e.Message;
-				cmd.ExecuteNonQuery();
+				try
+				{
+					OdbcCommand cmd = new OdbcCommand("INSERT INTO event_log SET date_time=NOW(),event=?",DB);
+					cmd.Parameters.Add("event", OdbcType.VarChar).Value = "Error: Failed to connect to data source: "+e.Message;
+					cmd.ExecuteNonQuery();
+				}
+				catch(System.InvalidOperationException)
+				{
+					// The log lies in the database that could not be opened.
+				}
 				// Callers get false instead of an exception when the database cannot be opened.
 				return false;
 			}

@@ -165,9 +165,16 @@ namespace MCM_reports
 			}
 			catch(System.Exception e)
 			{
-				OdbcCommand cmd = new OdbcCommand("INSERT INTO event_log SET date_time=NOW(),event=?",DB);
-				cmd.Parameters.Add("event", OdbcType.VarChar).Value = "Error: Failed to connect to data source: "+e.Message;
-				cmd.ExecuteNonQuery();
+				try
+				{
+					OdbcCommand cmd = new OdbcCommand("INSERT INTO event_log SET date_time=NOW(),event=?",DB);
+					cmd.Parameters.Add("event", OdbcType.VarChar).Value = "Error: Failed to connect to data source: "+e.Message;
+					cmd.ExecuteNonQuery();
+				}
+				catch(System.InvalidOperationException)
+				{
+					// The log lies in the database that could not be opened.
+				}
 				return false;
 			}
 			return true;

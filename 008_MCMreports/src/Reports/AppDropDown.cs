@@ -77,8 +77,8 @@ namespace Reports
 		private static string GetMySqlHome()
 		{
 			string subKey = @"Software\MySQL AB\MySQL Server 4.1";
-			RegistryKey mysqlKey = Registry.LocalMachine.OpenSubKey(subKey);
-			return mysqlKey.GetValue("Location").ToString();
+			using(RegistryKey mysqlKey = Registry.LocalMachine.OpenSubKey(subKey))
+				return mysqlKey.GetValue("Location").ToString();
 		}
 
 		private static void AddDnsToArrayList(ArrayList DNSs, string directory)
@@ -131,7 +131,8 @@ namespace Reports
 		{
 			OdbcConnection DB;
 			DB= new OdbcConnection();
-			DB.ConnectionString ="DRIVER={MySQL ODBC 3.51 Driver};SERVER=localhost;USER=root;PASSWORD=;OPTION=3;DATABASE=" + QuoteOdbcValue(ddlApp.SelectedValue) + ";";
+			// The configured ConnectionString, with the quoted choice in place of metaphor_sessions30.
+			DB.ConnectionString = System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"].Replace("metaphor_sessions30", QuoteOdbcValue(ddlApp.SelectedValue));
 
 			try
 			{

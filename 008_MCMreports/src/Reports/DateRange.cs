@@ -37,11 +37,10 @@ namespace Reports
 		{
 			get
 			{
-				// Shifting the epoch by the current local offset lets local times subtract to
-				// seconds since 1970-01-01 UTC. For example, with an offset of -5h, local
+				// Dates are turned to UTC with their own offset before they subtract to seconds
+				// since 1970-01-01 UTC. For example, with an offset of -5h, local
 				// 1970-01-01 00:00 gives 18000.
-				TimeSpan localTimeOffset = System.DateTime.Now - System.DateTime.UtcNow; 
-				return new DateTime(1970,1,1) + localTimeOffset;
+				return new DateTime(1970,1,1,0,0,0,DateTimeKind.Utc);
 			}
 		}
 
@@ -105,7 +104,7 @@ namespace Reports
 					txtStartDate.Text = FilterDate(txtStartDate.Text);
 					dt = DateTime.Parse(txtStartDate.Text);
 				}
-				TimeSpan t_span = dt.Subtract(UTC_1970_1_1);
+				TimeSpan t_span = dt.ToUniversalTime().Subtract(UTC_1970_1_1);
 				return t_span.TotalSeconds;
 			}
 		}
@@ -139,7 +138,7 @@ namespace Reports
 				// becomes 3/7/2005 23:59:59.
 				if(dt.Hour==0 && dt.Minute==0)
 					dt = dt.AddDays(1).AddSeconds(-1);
-				TimeSpan t_span = dt.Subtract(UTC_1970_1_1);
+				TimeSpan t_span = dt.ToUniversalTime().Subtract(UTC_1970_1_1);
 				return t_span.TotalSeconds;
 			}
 		}
