@@ -103,6 +103,8 @@ public class EditorTests : IDisposable
 	public void OneUserAtATimeUntilIdle()
 	{
 		Query("mcm_editor", "DELETE FROM user_log");
+		Func<object> open = () => OdbcHelper.ExecuteDataset(Server + "mysql;", "SELECT COUNT(*) FROM information_schema.PROCESSLIST WHERE DB='mcm_editor'").Tables[0].Rows[0][0];
+		object before = open();
 		try
 		{
 			Assert.True(UserAuthentication.AllowUserAccess("", "10.0.0.1"));
@@ -110,6 +112,8 @@ public class EditorTests : IDisposable
 			Assert.True(UserAuthentication.AllowUserAccess("", "10.0.0.1"));
 			Query("mcm_editor", "UPDATE user_log SET date_time_last_active = ?", DateTime.UtcNow.AddMinutes(-16).ToString("yyyy-MM-dd HH:mm:ss"));
 			Assert.True(UserAuthentication.AllowUserAccess("", "10.0.0.2"));
+			// Each insert or update closes its connection.
+			Assert.Equal(before, open());
 		}
 		finally
 		{
@@ -300,7 +304,7 @@ public class EditorTests : IDisposable
 }
 
 // The editor served by start-web.sh, as a browser uses it: a business variable of the sample recorded by
-// phone three times in a row against the phone-recording stand-in (stubs/PhoneRecording).
+// phone three times in a row against the phone-recording stand-in (stubs/PhoneRecording), and given an upload.
 public class RecordPromptTests : IDisposable
 {
 	const string Pages = "http://localhost:8080/MCM_application_editor/Pages/";
@@ -321,7 +325,7 @@ public class RecordPromptTests : IDisposable
 		PlaceCallStandIn.Bash("kill $(pgrep -f 'fastcgi-mono-server4.exe.*tcp:127.0.0.1:9005')");
 	}
 
-	string Http(string page, string form = null)
+	string Http(string page, string form = null, string type = "application/x-www-form-urlencoded")
 	{
 		var request = (HttpWebRequest)WebRequest.Create(Pages + page);
 		request.CookieContainer = cookies;
@@ -329,7 +333,7 @@ public class RecordPromptTests : IDisposable
 		if (form != null)
 		{
 			request.Method = "POST";
-			request.ContentType = "application/x-www-form-urlencoded";
+			request.ContentType = type;
 			using (var writer = new StreamWriter(request.GetRequestStream()))
 				writer.Write(form);
 		}
@@ -337,15 +341,48 @@ public class RecordPromptTests : IDisposable
 			return new StreamReader(response.GetResponseStream()).ReadToEnd();
 	}
 
-	static string Field(string page, string name) =>
-		name + "=" + Uri.EscapeDataString(Regex.Match(page, "name=\"" + name + "\"[^>]*value=\"([^\"]*)\"").Groups[1].Value);
+	static string Value(string page, string name) => Regex.Match(page, "name=\"" + name + "\"[^>]*value=\"([^\"]*)\"").Groups[1].Value;
 
-	[Fact]
-	public void ThreePhoneRecordingsInARowAreSaved()
+	static string Field(string page, string name) => name + "=" + Uri.EscapeDataString(Value(page, name));
+
+	// Opens the sample's first business variable, as the tree's link does.
+	void SelectVariable()
 	{
 		string id = Regex.Match(Http("ManageApplications.aspx"), "<option value=\"(\\d+)\">sample<").Groups[1].Value;
 		string tree = Http("MCM_application_tree_ca.aspx?McmFileId=" + id + "&ShowInternalFunctions=false");
 		Http("mcm_variable_detail.aspx?id=" + Regex.Match(tree, "mcm_variable_detail.aspx\\?Id=(\\d+)").Groups[1].Value);
+	}
+
+	string Upload(string file)
+	{
+		string page = Http("UploadWavFile.aspx?ElementType=5");
+		string form = string.Concat(new[] { "__VIEWSTATE", "__EVENTVALIDATION", "hElementType", "bUpload" }.Select(n =>
+			"--b\r\nContent-Disposition: form-data; name=\"" + n + "\"\r\n\r\n" + Value(page, n) + "\r\n"));
+		return Http("UploadWavFile.aspx?ElementType=5", form + "--b\r\nContent-Disposition: form-data; name=\"fFile\"; filename=\"" + file
+			+ "\"\r\nContent-Type: application/octet-stream\r\n\r\nRIFF\r\n--b--\r\n", "multipart/form-data; boundary=b");
+	}
+
+	[Fact]
+	public void UploadTakesOnlyAWavFile()
+	{
+		SelectVariable();
+		try
+		{
+			Assert.Contains("successfully uploaded", Upload("upload_test.wav"));
+			Assert.DoesNotContain("successfully uploaded", Upload("upload_test.txt"));
+			Assert.False(File.Exists("/srv/mcm30/editor/temp_wav/upload_test.txt"));
+		}
+		finally
+		{
+			File.Delete("/srv/mcm30/editor/temp_wav/upload_test.wav");
+			File.Delete("/srv/mcm30/editor/temp_wav/upload_test.txt");
+		}
+	}
+
+	[Fact]
+	public void ThreePhoneRecordingsInARowAreSaved()
+	{
+		SelectVariable();
 		for (int n = 0; n < 3; n++)
 		{
 			string page = Http("RecordPrompt.aspx?ElementType=5");

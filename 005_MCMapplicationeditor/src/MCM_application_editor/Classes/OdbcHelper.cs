@@ -27,12 +27,14 @@ namespace MCM_application_editor.Classes
 
 		public static int ExecuteNonQuery(string connectionString, string sql)
 		{
-			OdbcConnection conn = new OdbcConnection(connectionString);
-			conn.Open();
+			using (OdbcConnection conn = new OdbcConnection(connectionString))
+			{
+				conn.Open();
 
-			OdbcCommand cmd = new OdbcCommand(sql, conn);
-			cmd.CommandType = CommandType.Text;
-			cmd.ExecuteReader();
+				OdbcCommand cmd = new OdbcCommand(sql, conn);
+				cmd.CommandType = CommandType.Text;
+				cmd.ExecuteReader().Close();
+			}
 
 			return 0;
 		}
@@ -43,16 +45,18 @@ namespace MCM_application_editor.Classes
 		/// </summary>
 		public static int ExecuteNonQuery(string connectionString, string sql, params object[] values)
 		{
-			OdbcConnection conn = new OdbcConnection(connectionString);
-			conn.Open();
+			using (OdbcConnection conn = new OdbcConnection(connectionString))
+			{
+				conn.Open();
 
-			OdbcCommand cmd = new OdbcCommand(sql, conn);
-			cmd.CommandType = CommandType.Text;
-			foreach (object value in values)
-				cmd.Parameters.AddWithValue("?", value);
-			// The statement runs when the reader is created; the method always returns 0 and never
-			// reports an affected row count.
-			cmd.ExecuteReader();
+				OdbcCommand cmd = new OdbcCommand(sql, conn);
+				cmd.CommandType = CommandType.Text;
+				foreach (object value in values)
+					cmd.Parameters.AddWithValue("?", value);
+				// The statement runs when the reader is created; the method always returns 0 and never
+				// reports an affected row count.
+				cmd.ExecuteReader().Close();
+			}
 
 			return 0;
 		}

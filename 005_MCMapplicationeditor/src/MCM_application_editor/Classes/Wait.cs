@@ -34,12 +34,12 @@ namespace MCM_application_editor.Classes
 			// Create a client script to move the highlighter across the progress bar
 			Response.Write("<script language=javascript>");
 			// The script needs the images to be named pro1 to proN, matching the loop above.
-			Response.Write("var counter=1;var countermax = " + PROGRESS_BAR_SIZE + ";function ShowWait()");
+			Response.Write("var counter=1;var countermax = " + PROGRESS_BAR_SIZE + ";var waitTimer;function ShowWait()");
 			// Each tick lights the current step and resets the previous one, wrapping from
 			// countermax back to 1; on step 1 the last step is reset.
 			Response.Write("{ document.getElementById('pro' + counter).setAttribute(\"src\",\"images/pro2.bmp\"); if (counter == 1) document.getElementById('pro' + countermax).setAttribute(\"src\",\"images/pro.bmp\");else {var x=counter - 1; document.getElementById('pro' + x).setAttribute(\"src\",\"images/pro.bmp\");} counter++;if (counter > countermax) counter=1;}");
-			Response.Write("function Start_Wait(){mydiv.style.visibility = \"visible\";window.setInterval(\"ShowWait()\",1000);}");
-			Response.Write("function Stop_Wait(){ mydiv.style.visibility = \"hidden\";window.clearInterval();}");
+			Response.Write("function Start_Wait(){mydiv.style.visibility = \"visible\";waitTimer=window.setInterval(\"ShowWait()\",1000);}");
+			Response.Write("function Stop_Wait(){ mydiv.style.visibility = \"hidden\";window.clearInterval(waitTimer);}");
 			Response.Write("Start_Wait();</script>");
 			
 			// Send the content

@@ -101,9 +101,8 @@ namespace MCM_application_editor.Classes
 		public String GetApplicationHome()
 		{
 			String subkey = "Software\\Metaphor Solutions\\MCM" + ConfigurationSettings.AppSettings["MCMVersion"];
-			RegistryKey regKey = Registry.LocalMachine.OpenSubKey(subkey);
-
-			return regKey.GetValue("Home").ToString() + "\\";
+			using (RegistryKey regKey = Registry.LocalMachine.OpenSubKey(subkey))
+				return regKey.GetValue("Home").ToString() + "\\";
 		}
 
 		private String FormatErrorHTML(String filename, ElementType elementType)

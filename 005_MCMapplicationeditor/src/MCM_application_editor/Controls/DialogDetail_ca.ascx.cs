@@ -172,9 +172,8 @@ namespace MCM_application_editor.Controls
 		String GetApplicationHome()
 		{
 			String subkey = "Software\\Metaphor Solutions\\MCM" + ConfigurationSettings.AppSettings["MCMVersion"];
-			RegistryKey regKey = Registry.LocalMachine.OpenSubKey(subkey);
-
-			return regKey.GetValue("Home").ToString() + "\\";
+			using (RegistryKey regKey = Registry.LocalMachine.OpenSubKey(subkey))
+				return regKey.GetValue("Home").ToString() + "\\";
 		}
 
 		/// <summary>

@@ -50,7 +50,7 @@ namespace MCM_application_editor.Pages {
 		#region Call-in Client Page Related Code Routines
 		private void UpdateClient(string message) {
 			if(Response.IsClientConnected) {
-				Response.Write("<script language=\"javascript\">SetProgressText(\"" + message + "\");</script>");
+				Response.Write("<script language=\"javascript\">SetProgressText(\"" + HttpUtility.JavaScriptStringEncode(message) + "\");</script>");
 				Response.Write(new string(' ', 300));
 
 				Response.Flush();
@@ -217,8 +217,8 @@ namespace MCM_application_editor.Pages {
 		private string GetApplicationHome() {
 			
 			string strKey = @"Software\Metaphor Solutions\MCM" + ConfigurationSettings.AppSettings["MCMVersion"];
-			RegistryKey MCMKey = Registry.LocalMachine.OpenSubKey(strKey);
-			return MCMKey.GetValue("Home").ToString() + @"\";
+			using (RegistryKey MCMKey = Registry.LocalMachine.OpenSubKey(strKey))
+				return MCMKey.GetValue("Home").ToString() + @"\";
 		}
 
 		private CallStatusType GetCurrentCallStatus(string phoneNumber, out string statusText) {

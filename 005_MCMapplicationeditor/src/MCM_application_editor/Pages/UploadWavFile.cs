@@ -72,7 +72,7 @@ public class UploadWavFile : System.Web.UI.Page
 	
 	private void bUpload_Click(object sender, System.EventArgs e)
 	{
-		if (fFile.PostedFile != null) 
+		if (Page.IsValid && fFile.PostedFile != null) 
 		{
 			// Get a reference to PostedFile object
         HttpPostedFile myFile = fFile.PostedFile;
@@ -174,8 +174,8 @@ public class UploadWavFile : System.Web.UI.Page
 	private string GetApplicationHome()
 	{
 		string strRegKey = "Software\\Metaphor Solutions\\MCM" + ConfigurationSettings.AppSettings["MCMVersion"];
-		RegistryKey rk = Registry.LocalMachine.OpenSubKey(strRegKey);
-		return rk.GetValue("Home").ToString() + "\\";
+		using (RegistryKey rk = Registry.LocalMachine.OpenSubKey(strRegKey))
+			return rk.GetValue("Home").ToString() + "\\";
 	}
 	
 	private void CheckDirectory(string path)
