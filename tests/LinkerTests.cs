@@ -175,10 +175,11 @@ public class LinkerTests : IDisposable
 	[Fact]
 	public void GreekLiteralBecomesGrammarFileAndLiteralGoalsGiveOneItemPerLine()
 	{
+		const string love = "<recognition><concept>love</concept><language>el-GR</language><grammar_method>static</grammar_method>"
+			+ "<grammar_syntax>srgs</grammar_syntax><grammar_type>literal</grammar_type><grammar>σ'αγαπώ\nναι</grammar></recognition>";
 		string mcm = Sample("linkergrammar", doc =>
 		{
-			Add(doc, "//recognition_list", "<recognition><concept>love</concept><language>el-GR</language><grammar_method>static</grammar_method>"
-				+ "<grammar_syntax>srgs</grammar_syntax><grammar_type>literal</grammar_type><grammar>σ'αγαπώ\nναι</grammar></recognition>");
+			Add(doc, "//recognition_list", love);
 			doc.SelectSingleNode("//recognition[concept='cities']/grammar").InnerText = "\nboston\nnew york";
 			Add(doc, "//script[name='start']", "<recognized_goal_list><recognition_concept>cities</recognition_concept><recognition_concept>love</recognition_concept></recognized_goal_list>");
 		});
@@ -191,5 +192,9 @@ public class LinkerTests : IDisposable
 		string grammar = File.ReadAllText(linker.GetApplicationHome() + "grammars/el-GR/OSR2/tags_and_literals/love.grxml");
 		Assert.Contains("<item>σ'αγαπώ</item>", grammar);
 		Assert.Equal("file", Query("linkergrammar", "SELECT grammar_type FROM recognition_list WHERE concept='love'"));
+		// A recognizer without a form of its own (microsoft, written under mss) gets the SRGS file as well.
+		mcm = Sample("linkergrammarmss", doc => { doc.SelectSingleNode("//speech_recognition_type").InnerText = "microsoft"; Add(doc, "//recognition_list", love); });
+		Assert.Equal("ok", Result(linker.Link(mcm), "/metaphor_project_linker/result"));
+		Assert.Contains("<item>ναι</item>", File.ReadAllText(linker.GetApplicationHome() + "grammars/el-GR/mss/tags_and_literals/love.grxml"));
 	}
 }

@@ -591,10 +591,11 @@ namespace ConfigEditor
                               {
                                     string hold1;
                                     hold1=doc.OuterXml;
-                                    // The file is deleted first and then written again at the same
-                                    // full path by SaveMCMFile.
+                                    // The new content is written beside the file first, so a failed
+                                    // write leaves the file as it was; then it takes the file's place.
+                                    my_linker.SaveMCMFile(doc,File_info.FullName+".tmp");
                                     File_info.Delete();
-                                    my_linker.SaveMCMFile(doc,File_info.FullName);
+                                    System.IO.File.Move(File_info.FullName+".tmp",File_info.FullName);
                                     line=File_info.Name + " has been updated.\n";
                                     richTextBox1.AppendText(line);       
                                     
@@ -619,10 +620,9 @@ namespace ConfigEditor
 
                   
 
+                  richTextBox1.AppendText("Updates are done.");
             }
            
-            // This is also reached when the folder dialog is cancelled.
-            richTextBox1.AppendText("Updates are done.");
 
         }
 

@@ -182,7 +182,7 @@ namespace LinkMCM30
 		/// </summary>
 		public string GetApplicationHome()
 		{
-			RegistryKey regkey = Registry.LocalMachine.OpenSubKey("Software\\Metaphor Solutions\\MCM" + BRANELOR_VERSION);
+			using(RegistryKey regkey = Registry.LocalMachine.OpenSubKey("Software\\Metaphor Solutions\\MCM" + BRANELOR_VERSION))
 			return regkey.GetValue("Home").ToString() + "\\";
 		}
 

@@ -557,7 +557,8 @@ namespace LinkMCM30
 									}
 									break;
 								default:
-									break;
+									// Other recognizers (mss, lumenvox, ...) get the SRGS form of vxml.
+									goto case "vxml";
 							}
 							StreamWriter sw = new StreamWriter(grammar_path, false, ext.ToLower()=="jsgf" ? Encoding.GetEncoding("iso-8859-7") : new UTF8Encoding(false));
 							sw.Write(sb.ToString());

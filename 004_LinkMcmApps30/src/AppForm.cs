@@ -190,7 +190,7 @@ namespace LinkMcmApps30
             // HKEY_LOCAL_MACHINE.
             String regKey = "Software\\Metaphor Solutions\\MCM" + BRANELOR_VERSION;
 
-            RegistryKey regkey = Registry.LocalMachine.OpenSubKey(regKey);
+            using (RegistryKey regkey = Registry.LocalMachine.OpenSubKey(regKey))
 
             // The returned home path always ends in a backslash, so callers append a folder name
             // directly.
