@@ -25,7 +25,7 @@ public class EditorTests : IDisposable
 	static readonly string Audio = Path.Combine(Home, "audio", "en-US", "editor_sample");
 	static readonly string SampleFile = Path.Combine(Path.GetDirectoryName(typeof(EditorTests).Assembly.Location), "../../sample/sample.mcm");
 	readonly string dir = Path.Combine(Path.GetTempPath(), "editor" + Guid.NewGuid().ToString("N"));
-	readonly string mcm;
+	internal readonly string mcm;
 
 	public EditorTests()
 	{

@@ -32,12 +32,12 @@ namespace Alrerel.Common
 			{
 				if (prompt.SayTextParts.Count == 0) continue;
 				// The name is inserted into the XPath unescaped, so a name with an apostrophe
-				// breaks the query.
-				XmlNode existingNode = deltaFile.SelectSingleNode(string.Format("//metaphor_project/speech_application_list/application/prompt_list[name='{0}']", prompt.Name));
+				// breaks the query. The last entry of a name is replaced, being the one applied last.
+				XmlNode existingNode = deltaFile.SelectSingleNode(string.Format("//metaphor_project/speech_application_list/application/prompt_list/prompt[name='{0}'][last()]", prompt.Name));
 				if (existingNode != null)
 				{
 					XmlNode promptNode = CreatePromptNode(deltaFile, prompt, mcmFile, tempWavFiles);
-					deltaFile.ReplaceChild(promptNode, existingNode);
+					existingNode.ParentNode.ReplaceChild(promptNode, existingNode);
 
 				}
 				else
@@ -104,11 +104,11 @@ namespace Alrerel.Common
 
 			XmlDocument deltaFile = this.OpenXmlDocument(mcmFile, deltaFileFolder);
 
-			XmlNode existingNode = deltaFile.SelectSingleNode(string.Format("//metaphor_project/speech_application_list/application/variable_list[name='{0}']", variable.Name));
+			XmlNode existingNode = deltaFile.SelectSingleNode(string.Format("//metaphor_project/speech_application_list/application/variable_list/variable[name='{0}'][last()]", variable.Name));
 			if (existingNode != null)
 			{
 				XmlNode varNode = CreateBusinessVariableNode(deltaFile, variable, mcmFile, tempWavFiles);
-				deltaFile.ReplaceChild(varNode, existingNode);
+				existingNode.ParentNode.ReplaceChild(varNode, existingNode);
 
 			}
 			else
@@ -322,10 +322,11 @@ namespace Alrerel.Common
 			}
 			catch (Exception e)
 			{
-				// If the first copy failed, these backups may not exist and this restore throws
-				// too, hiding the first exception.
-				System.IO.File.Copy(deltaFilePathBackup, deltaFilePath, true);
-				File.Copy(mcmFilePath, mcmFile.FilePath, true);
+				// Only backups already taken are restored, so the first exception is the one thrown.
+				if (File.Exists(deltaFilePathBackup))
+					System.IO.File.Copy(deltaFilePathBackup, deltaFilePath, true);
+				if (File.Exists(mcmFilePath))
+					File.Copy(mcmFilePath, mcmFile.FilePath, true);
 				throw e;
 			}
 			finally

@@ -95,10 +95,10 @@ namespace Alrerel.Common
 		public string GetApplicationHome()
 		{
 			string path = "Software\\Metaphor Solutions\\MCM" + ConfigurationSettings.AppSettings["MCMVersion"];
-			RegistryKey softwareKey = Registry.LocalMachine.OpenSubKey(path);
 			// Throws if the registry key or its Home value is absent; the trailing backslash is
 			// part of the settings key prefix built from it.
-			return softwareKey.GetValue("Home").ToString() + @"\";
+			using (RegistryKey softwareKey = Registry.LocalMachine.OpenSubKey(path))
+				return softwareKey.GetValue("Home").ToString() + @"\";
 
 		}
 

@@ -18,10 +18,12 @@ using MCM_application_editor.Classes;
 namespace Alrerel.Common
 {
     /// <summary>
-    /// All state is static and shared by every request, with no locking around the cached lists.
+    /// All state is static and shared by every request; the application list is read and rebuilt
+    /// under one lock.
     /// </summary>
     public class MCMFileManager
     {
+        private static readonly object sync = new object();
         private static ArrayList mcmFiles;
         private static ArrayList productionLinkedFiles;
         private static ArrayList developmentLinkedFiles;
@@ -33,10 +35,13 @@ namespace Alrerel.Common
 
         public static ArrayList GetMCMFiles(string username)
         {
-            if (NeedToRetrieveFiles(username))
-                mcmFiles = GetMCMFilesFromAppDirectory(username);
+            lock (sync)
+            {
+                if (NeedToRetrieveFiles(username))
+                    mcmFiles = GetMCMFilesFromAppDirectory(username);
 
-            return mcmFiles;
+                return mcmFiles;
+            }
         }
 
         public static ArrayList GetLinkedProductionMCMFiles()
@@ -59,7 +64,8 @@ namespace Alrerel.Common
 
         public static void RepopulateFiles(string username)
         {
-            mcmFiles = GetMCMFilesFromAppDirectory(username);
+            lock (sync)
+                mcmFiles = GetMCMFilesFromAppDirectory(username);
             productionLinkedFiles =
                 GetLinkedMCMFilesFromLinkedAppDirectory("MCMLinkedProductionApplicationRoot");
             developmentLinkedFiles =
@@ -68,26 +74,32 @@ namespace Alrerel.Common
 
         public static MCMFile GetFileById(int id, string username)
         {
-            if (NeedToRetrieveFiles(username))
-                mcmFiles = GetMCMFilesFromAppDirectory(username);
+            lock (sync)
+            {
+                if (NeedToRetrieveFiles(username))
+                    mcmFiles = GetMCMFilesFromAppDirectory(username);
 
-            foreach (MCMFile file in mcmFiles)
-                if (file.Id == id)
-                    return file;
+                foreach (MCMFile file in mcmFiles)
+                    if (file.Id == id)
+                        return file;
 
-            return null;
+                return null;
+            }
         }
 
         public static MCMFile GetApplicationFileByName(string name, string username)
         {
-            if (NeedToRetrieveFiles(username))
-                RepopulateFiles(username);
+            lock (sync)
+            {
+                if (NeedToRetrieveFiles(username))
+                    RepopulateFiles(username);
 
-            foreach (MCMFile f in mcmFiles)
-                if (f.Name.Equals(name))
-                    return f;
+                foreach (MCMFile f in mcmFiles)
+                    if (f.Name.Equals(name))
+                        return f;
 
-            return null;
+                return null;
+            }
         }
 
         public static MCMFile GetLinkedFileByName(string name,

@@ -79,7 +79,7 @@ namespace Alrerel.Common
 		{
 			// Keyed by dialog name; also receives a "tell(...)" dialog per prompt, so each prompt
 			// name must be unique or Hashtable.Add throws.
-			Hashtable dialogsHash = new Hashtable();
+			Hashtable dialogsHash = new Hashtable(StringComparer.OrdinalIgnoreCase);
 			Hashtable promptsHash = new Hashtable();
 
 			mcmFile.DefaultLanguage = ParseDefaultLanguage(mcmXmlDoc);
@@ -284,9 +284,7 @@ namespace Alrerel.Common
 		{
 			string name = RemoveWhiteSpace(promptNode.SelectSingleNode("name").InnerText);
 			string displayName = ReplaceUnderscores(name.Substring(0,1).ToUpper() + name.Substring(1));
-			// This tests the name node's length, not the say text, so any prompt with a non-empty
-			// name gets true.
-			bool hasSayVariable = (promptNode.SelectSingleNode("name").InnerText.Length > 0) ? true : false;
+			bool hasSayVariable = (promptNode.SelectSingleNode("say_variable") != null) ? true : false;
 
 			MCMPrompt prompt = new MCMPrompt(name, displayName, mcmFile, hasSayVariable);
 			string sayPrompt = promptNode.SelectSingleNode("say")?.InnerText ?? "";
@@ -469,9 +467,9 @@ namespace Alrerel.Common
 					else if (LineIsFunctionDefinition(line))
 					{
 						isFunctionDefinition = true;
-						// A signature that spans lines is joined until ")" appears; if none
-						// follows, ReadLine returns null and this never ends.
-						while (line.IndexOf(")") < 0) 
+						// A signature that spans lines is joined until ")" appears or the plan
+						// ends.
+						while (line.IndexOf(")") < 0 && scriptReader.Peek() >= 0)
 							line += scriptReader.ReadLine();
 
 						line = line.Replace("\t", "");
@@ -507,8 +505,8 @@ namespace Alrerel.Common
 
 				if (line.Length > 0)
 				{
-					// Text after the first 8 characters is the dialog key, lower-cased to match
-					// the hash. An unknown name adds a null element.
+					// Text after the first 8 characters is the dialog key; the hash ignores case.
+					// An unknown name adds a null element.
 					if (line.IndexOf("[dialog]") >= 0)
 					{
 						name = RemoveWhiteSpace(line.Substring(8)).ToLower();
@@ -603,7 +601,7 @@ namespace Alrerel.Common
             // Empty parentheses mean there are no arguments. Otherwise "." and "(" become ": ", so
             // "app.go(x)" is shown as "App: go: x".
             if ((closeParen - openParen) == 1) // This means it is a single function
-                return ReplaceUnderscores(displayName.Substring(0, openParen));
+                return ReplaceUnderscores(displayName.Substring(0, displayName.IndexOf("(")));
             else
             {
                 displayName = displayName.Replace(".", ": ");

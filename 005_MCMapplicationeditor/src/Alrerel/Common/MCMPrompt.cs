@@ -11,12 +11,8 @@ namespace Alrerel.Common
 		private bool hasSayVariable;
 		private ArrayList sayTextParts;
 
-		/// <summary>
-		/// This constructor tags the prompt as ElementType.Dialog, while the id overload uses
-		/// ElementType.Prompt.
-		/// </summary>
 		public MCMPrompt(string name, string displayName, MCMFile mcmFile, bool hasSayVariable) 
-			: base(name, displayName, ElementType.Dialog, mcmFile)
+			: base(name, displayName, ElementType.Prompt, mcmFile)
 		{
 			this.sayTextParts = new ArrayList();
 			this.hasSayVariable = hasSayVariable;

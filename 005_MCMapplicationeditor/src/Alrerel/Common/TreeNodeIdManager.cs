@@ -9,15 +9,14 @@ namespace Alrerel.Common {
     public class TreeNodeIdManager
     {
         static int nextId = 0;
-        static Hashtable elements;
+        static Hashtable elements = Hashtable.Synchronized(new Hashtable());
         private TreeNodeIdManager()
         {
         }
 
         public static int NextId {
             get  {
-                nextId++;
-                return nextId;
+                return System.Threading.Interlocked.Increment(ref nextId);
             }
         }
 
@@ -46,6 +45,8 @@ namespace Alrerel.Common {
 					return ((MCMDialog)element).Clone();
 				else if(element is MCMBusinessVariable)
 					return ((MCMBusinessVariable)element).Clone();
+				else if(element is MCMPrompt)
+					return ((MCMPrompt)element).Clone();
 				else
 					return element.Clone();
             }
