@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Specialized;
 using System.Data.Odbc;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
 using com.alrerel.mcm.BRANELOR;
@@ -244,6 +245,12 @@ public class BranelorTests : IClassFixture<BranelorFixture>
 		i.mVariable.SetValueAndAudio(App, "background_audio", "hold", "sounds/hold.wav");
 		i.mVariable.GetValueAndAudio(App, "background_audio", out string value, out string audio);
 		Assert.Equal("sounds/hold.wav", audio);
+		// A variable never stored and an application database that cannot be opened answer without throwing
+		i.mVariable.GetValueAndType(App, "never_stored", out value, out string type);
+		Assert.Null(type);
+		i.mVariable.GetNBestValue(App, "never_stored", 0, out value, out double confidence);
+		Assert.Null(value);
+		Assert.False(i.mDB.OpenLogDatabase("no_such_application"));
 		BranelorFixture.Sql("metaphor_sessions30", "DELETE FROM variable_list WHERE session_id='" + i.mVariable.mSessionID + "'");
 	}
 
@@ -303,6 +310,50 @@ public class BranelorTests : IClassFixture<BranelorFixture>
 		i.mUserInput = new string[0];
 		i.mLog.AddSessionTurn();
 		Assert.Equal("2", Log("SELECT COUNT(*) FROM call_session_turns", i.mSessionID));
+
+		// Under a culture with a decimal comma: a confidence, and the statistics of a third call of which one completed
+		i.mNBest = 1;
+		i.mUserInput = new[] { "boston" };
+		i.mTopRecognitionConfidence = 0.6;
+		BranelorFixture.Sql(App, "DELETE FROM call_statistics");
+		BranelorFixture.Sql(App, "INSERT INTO call_statistics (application_start_date_time, total_calls) VALUES (NOW(), 2)");
+		var culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			i.mLog.AddSessionTurn();
+			i.mLog.SessionAnalysis();
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
+		Assert.Equal("0.6", Log("SELECT recognition_confidence0 FROM call_session_turns WHERE n_best=1", i.mSessionID));
+		Assert.Equal("33.33", BranelorFixture.Sql(App, "SELECT ROUND(completed_percent, 2) FROM call_statistics"));
+	}
+
+	[Fact]
+	public void VocomoNBestFieldAndSaltErrorAnswerWellFormed()
+	{
+		var i = Turn("vxml2", "askfor(city)", "Which city?");
+		i.mVoiceGatewayServer = "vocomo";
+		i.mRecognitionExists = true;
+		i.mDialog = new Dialog("askfor(city)", "", i.mDialog.Prompts, new[] { new Recognition("city", "", "default", "static", "srgs", "literal", "", "boston\naustin", "") }, true, App);
+		i.mResponse.boundDialogVariable = new ArrayList { new NBestVar("city", "", "string", true, false) };
+		string page = i.mVxml.SetOutput();
+		Assert.Contains("conf4 conf5\"/>", page);
+		Assert.DoesNotContain("n_noinput", page);
+
+		var salt = New();
+		salt.OpenApplication(App);
+		salt.mSpeechInterfaceType = "salt";
+		salt.mASP_URL = Url;
+		salt.mSpeechUrlHome = "http://localhost:8080";
+		salt.BeginSession(App);
+		page = salt.mMSS.Error("the line was lost");
+		Assert.StartsWith("<?xml", page);
+		Assert.Contains("<![CDATA[the line was lost]]>", page);
+		Post(salt.mSessionID, "hang_up", "1");
 	}
 
 	// A transfer turn as the runtime maps doTransferCall

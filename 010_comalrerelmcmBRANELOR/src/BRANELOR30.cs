@@ -55,9 +55,11 @@ namespace com.alrerel.mcm.BRANELOR
 			return table.Select(null,null,DataViewRowState.Added | DataViewRowState.ModifiedCurrent | DataViewRowState.Unchanged);
 		}
 
-		public string LogExecuteNonQuery(string sql)
+		public string LogExecuteNonQuery(string sql, params object[] values)
 		{
 			cmd = new OdbcCommand(sql,LogDB);
+			foreach (object _value in values)
+				cmd.Parameters.AddWithValue("@p" + cmd.Parameters.Count, _value);
 			cmd.ExecuteNonQuery();
 			return null;
 		}
@@ -117,7 +119,7 @@ namespace com.alrerel.mcm.BRANELOR
 			else
 				throw new Exception("Database server " + mInterface.mDatabaseServer + " is not supported");
 			// On failure the error is written through LogDB, the connection that has just failed
-			// to open, so that insert can itself throw.
+			// to open; that insert fails in turn and false is returned.
 			try
 			{
 				LogDB.Open();
@@ -131,7 +133,7 @@ namespace com.alrerel.mcm.BRANELOR
 				OdbcCommand _cmd = new OdbcCommand("INSERT INTO event_log (date_time,event) VALUES (?,?)",LogDB);
 				_cmd.Parameters.AddWithValue("@date_time", date_time);
 				_cmd.Parameters.AddWithValue("@event", "Error: Failed to connect to data source: " + e.Message);
-				_cmd.ExecuteNonQuery();
+				try { _cmd.ExecuteNonQuery(); } catch (Exception) {}
 				return false;
 			}
 			return true;
@@ -445,7 +447,7 @@ namespace com.alrerel.mcm.BRANELOR
 					for (int i=0;i<4;i++)
 					{
 						_pos = _lines_back_index;
-						_lines_back_index = _script.ToString().LastIndexOf(have_jumped,_pos);
+						_lines_back_index = _script.ToString().LastIndexOf(marker,_pos);
 						// Reaching index 0 or finding no marker stops the walk at the start of the
 						// script.
 						if (_lines_back_index <= 0)

@@ -141,6 +141,12 @@ namespace com.alrerel.mcm.BRANELOR
                         throw new Exception("Impersonation: Error logging on user " + ADMINACCOUNT);
                 }
             }
+            catch
+            {
+                // The caller gets no instance to undo, so the saved context is restored here
+                Undo();
+                throw;
+            }
             finally
             {
                 // Both handles are closed on every path, including the thrown errors.

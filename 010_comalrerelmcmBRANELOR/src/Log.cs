@@ -132,26 +132,29 @@ namespace com.alrerel.mcm.BRANELOR
 			dCallerStoppedTalkingPercent =  Convert.ToDouble(nCallerStoppedTalkingCalls)/Convert.ToDouble(nTotalCalls)*100;
 			dInternalErrorPercent = Convert.ToDouble(nInternalErrorCalls)/Convert.ToDouble(nTotalCalls)*100;
 			
-			sql = "UPDATE call_statistics SET application_end_date_time = '" + endDateTime + "',"
-				+ "total_calls=" + nTotalCalls.ToString() + ","
-				+ "total_call_duration=" + nTotalCallDuration.ToString() + ","
-				+ "average_call_duration=" + nAverageCallDuration.ToString() + ","
-				+ "completed_calls=" + nCompletedCalls.ToString() + ","
-				+ "caller_hung_up_calls=" + nCallerHungUpCalls.ToString() + ","
-				+ "application_abort_transferred_calls=" + nAppAbortTransferredCalls.ToString() + ","
-				+ "caller_abort_transferred_calls=" + nCallerAbortTransferredCalls.ToString() + ","
-				+ "caller_dialog_transferred_calls=" + nCallerDialogTransferredCalls.ToString() + ","
-				+ "caller_stopped_talking_calls=" + nCallerStoppedTalkingCalls.ToString() + ","
-				+ "internal_error_calls=" + nInternalErrorCalls.ToString() + ","
-				+ "completed_percent=" + dCompletedPercent.ToString() + ","
-				+ "caller_hung_up_percent=" + dCallerHungUpPercent.ToString() + ","
-				+ "application_abort_transferred_percent=" + dAppAbortTransferredPercent.ToString() + ","
-				+ "caller_abort_transferred_percent=" + dCallerAbortTransferredPercent.ToString() + ","
-				+ "caller_dialog_transferred_percent=" + dCallerDialogTransferredPercent.ToString() + ","
-				+ "caller_stopped_talking_percent=" + dCallerStoppedTalkingPercent.ToString() + ","
-				+ "internal_error_percent=" + dInternalErrorPercent.ToString();
+			sql = "UPDATE call_statistics SET application_end_date_time = ?,"
+				+ "total_calls=?,"
+				+ "total_call_duration=?,"
+				+ "average_call_duration=?,"
+				+ "completed_calls=?,"
+				+ "caller_hung_up_calls=?,"
+				+ "application_abort_transferred_calls=?,"
+				+ "caller_abort_transferred_calls=?,"
+				+ "caller_dialog_transferred_calls=?,"
+				+ "caller_stopped_talking_calls=?,"
+				+ "internal_error_calls=?,"
+				+ "completed_percent=?,"
+				+ "caller_hung_up_percent=?,"
+				+ "application_abort_transferred_percent=?,"
+				+ "caller_abort_transferred_percent=?,"
+				+ "caller_dialog_transferred_percent=?,"
+				+ "caller_stopped_talking_percent=?,"
+				+ "internal_error_percent=?";
 						
-			mInterface.mDB.LogExecuteNonQuery(sql);
+			mInterface.mDB.LogExecuteNonQuery(sql, endDateTime, nTotalCalls, nTotalCallDuration, nAverageCallDuration, nCompletedCalls,
+				nCallerHungUpCalls, nAppAbortTransferredCalls, nCallerAbortTransferredCalls, nCallerDialogTransferredCalls,
+				nCallerStoppedTalkingCalls, nInternalErrorCalls, dCompletedPercent, dCallerHungUpPercent, dAppAbortTransferredPercent,
+				dCallerAbortTransferredPercent, dCallerDialogTransferredPercent, dCallerStoppedTalkingPercent, dInternalErrorPercent);
 			
 		}
 		/// <summary>
@@ -189,6 +192,8 @@ namespace com.alrerel.mcm.BRANELOR
 				insert.Append(",0,0");
 			
 			insert.Append("," + mInterface.mNBest.ToString());
+			// The confidences go in as parameters, so no culture's decimal comma reaches the SQL
+			System.Collections.ArrayList confidences = new System.Collections.ArrayList();
 
 			if (mInterface.mUserInput.Length > 0)
 			{
@@ -197,7 +202,8 @@ namespace com.alrerel.mcm.BRANELOR
 					string sUserInput = mInterface.mUserInput[0];
  					sUserInput = sUserInput.Replace("'","''");
 					insert.Append(",'" + sUserInput + "'");
-					insert.Append("," + mInterface.mTopRecognitionConfidence.ToString());
+					insert.Append(",?");
+					confidences.Add(mInterface.mTopRecognitionConfidence);
 				}
 				else if (mInterface.mNBest > 1)
 				{
@@ -206,7 +212,8 @@ namespace com.alrerel.mcm.BRANELOR
 					{
 						string sUserInput = userInput.Replace("'","''");
 						insert.Append(",'" + sUserInput + "'");
-						insert.Append("," + mInterface.mRecognitionConfidence[n++].ToString());
+						insert.Append(",?");
+						confidences.Add(mInterface.mRecognitionConfidence[n++]);
 					}
 				}
 			}
@@ -225,7 +232,7 @@ namespace com.alrerel.mcm.BRANELOR
 			else
 				insert.Append(",0)");
 			
-			mInterface.mDB.LogExecuteNonQuery(insert.ToString());
+			mInterface.mDB.LogExecuteNonQuery(insert.ToString(), confidences.ToArray());
 		}
 		/// <summary>
 		/// This method is used to log session events.

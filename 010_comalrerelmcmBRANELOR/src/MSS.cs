@@ -517,6 +517,7 @@ namespace com.alrerel.mcm.BRANELOR {
 				mInterface.mCallOutcome = "internal error";
             mInterface.mLog.SessionAnalysis();
 			StringBuilder sb = new StringBuilder(xml_header);
+			sb.Append(prompt.Replace("<prompt/>", error_description));
 			sb.Append(ending);
 			return sb.ToString();
 		}

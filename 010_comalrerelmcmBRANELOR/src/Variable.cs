@@ -47,8 +47,8 @@ namespace com.alrerel.mcm.BRANELOR
             
             currRows=mDB.SessionExecuteSQL(query);
 
-            variable_value = currRows[0]["value"].ToString();
-            type=currRows[0]["value_type"].ToString();
+            variable_value = currRows.Length > 0 ? currRows[0]["value"].ToString() : null;
+            type = currRows.Length > 0 ? currRows[0]["value_type"].ToString() : null;
         }
 
         public void GetValueAndAudio(string app_name, string name, out string variable_value, out string audio)
@@ -151,8 +151,8 @@ namespace com.alrerel.mcm.BRANELOR
             
             currRows=mDB.SessionExecuteSQL(query);
 
-            variable_value = currRows[0]["nbest_value"+index.ToString()].ToString();
-            string confidenceString = currRows[0]["nbest_confidence"+index.ToString()].ToString();
+            variable_value = currRows.Length > 0 ? currRows[0]["nbest_value"+index.ToString()].ToString() : null;
+            string confidenceString = currRows.Length > 0 ? currRows[0]["nbest_confidence"+index.ToString()].ToString() : null;
             if (string.IsNullOrEmpty(confidenceString))
                 confidence = -1.0;
             else

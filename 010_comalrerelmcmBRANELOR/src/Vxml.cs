@@ -212,7 +212,7 @@ namespace com.alrerel.mcm.BRANELOR {
 			"</if>\n" +
 			"<submit method=\"post\"\n" +
 			"next=\"<asp_url/>\" \n" +
-			"namelist=\"session_connect session_id nbest in1 in2 in3 in4 in5 conf1 conf2 conf3 conf4 conf5 n_noinput\"/>\n" +
+			"namelist=\"session_connect session_id nbest in1 in2 in3 in4 in5 conf1 conf2 conf3 conf4 conf5\"/>\n" +
 			"</filled>\n" +
 		"</field>\n\n";
 
