@@ -691,7 +691,9 @@ namespace com.alrerel.mcm.ScriptManagerCompiledCommon
 				int end = -1;
 				while ((start = tmp.IndexOf("(")) >= 0)
 				{
-					end = tmp.IndexOf(")");
+					end = tmp.IndexOf(")",start);
+					if (end < 0)
+						break;
 					String varname = tmp.Substring(start + 1,end-start-1);
 					varname = varname.Trim();
 					SerializableDV sdv = getDVMForPrompt(prompt).getDescriptor(varname);
@@ -720,7 +722,7 @@ namespace com.alrerel.mcm.ScriptManagerCompiledCommon
 			String str = dialog.Name;
 			int start = str.IndexOf("(");
 			int end = -1;
-			while ((end = str.IndexOf(",",start)) >= 0)
+			while ((end = str.IndexOf(",",start + 1)) >= 0)
 			{
 				String varname = str.Substring(start + 1,end-start-1);
 				varname = varname.Trim();
@@ -775,7 +777,9 @@ namespace com.alrerel.mcm.ScriptManagerCompiledCommon
 				int end = -1;
 				while ((start = tmp.IndexOf("(")) >= 0)
 				{
-					end = tmp.IndexOf(")");
+					end = tmp.IndexOf(")",start);
+					if (end < 0)
+						break;
 					String varname = tmp.Substring(start + 1,end-start-1);
 					varname = varname.Trim();
 					SerializableDV sdv = getDVMForPrompt(prompt).getDescriptor(varname);

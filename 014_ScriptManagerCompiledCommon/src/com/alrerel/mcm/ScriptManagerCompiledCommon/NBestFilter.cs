@@ -45,9 +45,9 @@ namespace com.alrerel.mcm.ScriptManagerCompiledCommon
 		GetNovelValue(ref inputs);
 		// pick up top confidence as measured by engine and treat it as
 		// plausible if it is above the threshold
-		if (inputs.RecognitionConfidences[0] < confidence_threshold)
+		if (inputs.Values.Length == 0 || inputs.RecognitionConfidences[0] < confidence_threshold)
 		{
-			for (int err_count=0; err_count < 2; err_count++)
+			for (int err_count=0; err_count < 2 && inputs.Values.Length > 0; err_count++)
 			{
 				AskFor(d, ok, 0);
 				if (ok)
@@ -64,8 +64,8 @@ namespace com.alrerel.mcm.ScriptManagerCompiledCommon
 
 	/// <summary>
 	/// Drops rejected entries from the head of the list until the first entry not yet rejected,
-	/// then writes back the shortened list. Entries after that first novel one are kept even if
-	/// rejected.
+	/// then writes back the shortened list with its confidences (empty when every entry was
+	/// rejected). Entries after that first novel one are kept even if rejected.
 	/// </summary>
 	public void GetNovelValue(ref NBestVar inputs)
 	{
@@ -87,8 +87,15 @@ namespace com.alrerel.mcm.ScriptManagerCompiledCommon
 						break;
 						}
 				}
-				if ( ! found_match)
+				if ( ! found_match || new_nbest.Count == 0)
 				{
+					if (inputs.RecognitionConfidences != null)
+					{
+						// the confidences are dropped in step with the values
+						double[] filtered_confidences = new double[inputs.RecognitionConfidences.Length - (inputs.Values.Length - new_nbest.Count)];
+						Array.Copy(inputs.RecognitionConfidences, inputs.Values.Length - new_nbest.Count, filtered_confidences, 0, filtered_confidences.Length);
+						inputs.RecognitionConfidences = filtered_confidences;
+					}
 					String[] filtered_array = new String[new_nbest.Count];
 					int i = 0;
 					foreach (String v in new_nbest)
