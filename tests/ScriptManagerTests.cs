@@ -1,5 +1,10 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
+using System.Runtime.Serialization;
 using com.alrerel.mcm.ScriptManagerClientCommon;
 using com.alrerel.mcm.ScriptManagerCompiledCommon;
 using Xunit;
@@ -43,6 +48,8 @@ public class ScriptManagerTests
 		case ""interrupt"": CheckForInterrupt(); Tell(hi); break;
 		case ""dialog"": name.Value = ""Ann""; TransferDialog(""bye""); break;
 		case ""fail"": throw new System.Exception(""boom"");
+		case ""lost"": TransferDialog(""gone""); break;
+		case ""slow"": Tell(hi); Tell(CreatePromptFromVariable(name)); System.Threading.Thread.Sleep(1000); break;
 	}",
 			"bye", @"Tell(CreatePromptFromVariable(name)); TransferDialog(""ciao"");",
 			"ciao", "Tell(CreatePromptFromVariable(name));" };
@@ -195,6 +202,68 @@ public class ScriptManagerTests
 		// the failed session is gone, so there is nothing to interrupt
 		Assert.StartsWith("No right thread", Left(Requester.VERB_INTERRUPT).Error);
 		Assert.StartsWith("Action bogus unrecognized", Left("bogus").Error);
+		// a transfer to an application that is not there ends the session with its error too
+		Assert.Equal("reportException", Spawn("lost").Action);
+	}
+
+	[Fact]
+	public void EndAfterPromptsWithoutWaitWaitsForTheScriptsExit()
+	{
+		Spawn("slow");
+		Assert.Equal("promptAcknowledgement", Left(Requester.VERB_DO_TELL_NO_WAIT).Action);
+		// the second prompt, once it has come, is answered the same way while the script goes on
+		while (Left(Requester.VERB_DO_TELL_NO_WAIT).Error != null)
+			System.Threading.Thread.Sleep(50);
+		Assert.Equal("doExit", Left(Requester.VERB_END).Action);
+	}
+
+	[Fact]
+	public void RequestsItCannotTakeLeaveTheServerRunning()
+	{
+		// a runtime's request sent to the scripts' port gets no answer
+		using (var client = new TcpClient("localhost", 8092))
+		{
+			Serializer.serializeObject(client.GetStream(), new LeftRequestItem { SessionId = id, Action = Requester.VERB_SPAWN });
+			Assert.Equal(0, client.GetStream().Read(new byte[4], 0, 4));
+		}
+		// exit from another address than loopback is an unknown action
+		IPAddress other = NetworkInterface.GetAllNetworkInterfaces().SelectMany(n => n.GetIPProperties().UnicastAddresses)
+			.Select(u => u.Address).FirstOrDefault(a => a.AddressFamily == AddressFamily.InterNetwork && !IPAddress.IsLoopback(a));
+		if (other != null)
+			using (var client = new TcpClient())
+			{
+				client.Connect(other, 8090);
+				Serializer.serializeObject(client.GetStream(), new LeftRequestItem { SessionId = id, Action = "exit" });
+				Assert.StartsWith("Action exit unrecognized", ((LeftResponseItem)Serializer.deserializeObject(client.GetStream())).Error);
+			}
+		Assert.Equal("reportException", Spawn("fail").Action);
+	}
+
+	[Fact]
+	public void MessagesHoldOnlyTheItemsTypes()
+	{
+		var listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		using (var sender = new TcpClient("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port))
+		using (var receiver = listener.AcceptTcpClient())
+		{
+			Serializer.serializeObject(sender.GetStream(), new System.Collections.Specialized.NameValueCollection());
+			Assert.Throws<SerializationException>(() => Serializer.deserializeObject(receiver.GetStream()));
+		}
+		listener.Stop();
+	}
+
+	[Fact]
+	public void AnExceptionsTraceStartsWhereItWasThrown()
+	{
+		try
+		{
+			throw new InvalidOperationException();
+		}
+		catch (Exception e)
+		{
+			Assert.Equal(nameof(AnExceptionsTraceStartsWhereItWasThrown), new SerializableStackTrace(e).GetFrame(0).Method);
+		}
 	}
 
 	[Fact]

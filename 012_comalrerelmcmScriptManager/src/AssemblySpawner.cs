@@ -71,13 +71,23 @@ namespace com.alrerel.mcm.ScriptManager
                 string newClassName = "CompiledMetaphor." + newAppName_upper;
                 Logger.log("=== newClassName=" + newClassName);
                 Logger.log("spawnAssembly: about to load assembly " + assemblyPath);
-                Assembly assembly = Assembly.LoadFrom(newAssemblyPath);
+                object o;
+                try
+                {
+                    Assembly assembly = Assembly.LoadFrom(newAssemblyPath);
 
-                Logger.log("spawnAssembly: about to get type " + newClassName);
-                Type type = assembly.GetType(newClassName);
+                    Logger.log("spawnAssembly: about to get type " + newClassName);
+                    Type type = assembly.GetType(newClassName);
 
-                Logger.log("spawnAssembly: about to create instance");
-                object o = Activator.CreateInstance(type);
+                    Logger.log("spawnAssembly: about to create instance");
+                    o = Activator.CreateInstance(type);
+                }
+                catch (Exception x)
+                {
+                    // The new application cannot be loaded: the session ends with the error, as a failing script's does
+                    mb.reportException(x);
+                    return;
+                }
 
                 current_application_name = newAppName_lower;
                 assemblyPath = newAssemblyPath;

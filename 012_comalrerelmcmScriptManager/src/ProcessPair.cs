@@ -251,7 +251,7 @@ namespace com.alrerel.mcm.ScriptManager
                     else
                     {
                         leftResponse.Action = "reportException";
-                        leftResponse.Error = formErrorMessage(rightRequest.Data);
+                        leftResponse.Error = formErrorMessage(savedRightRequest.Data);
                     }
                     Serializer.serializeObject(leftStream, leftResponse);
                     Logger.log(string.Format("Right saved send to left: {0}", leftResponse.Action));
@@ -339,6 +339,7 @@ namespace com.alrerel.mcm.ScriptManager
                 rightClient.Close();
                 rightClient = null;
                 rightStream = null;
+                savedRightRequest = null; // answered, so no longer pending
 
                 // Acknowledge
                 LeftResponseItem ackResponse = new LeftResponseItem();
@@ -386,6 +387,7 @@ namespace com.alrerel.mcm.ScriptManager
                 rightClient.Close();
                 rightClient = null;
                 rightStream = null;
+                savedRightRequest = null; // answered, so no longer pending
 
                 // Wait for right to reply
                 leftClient = newClient;

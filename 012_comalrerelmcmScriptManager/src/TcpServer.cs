@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net.Sockets;
 using System.Net;
 using System.Threading;
@@ -41,20 +42,33 @@ namespace com.alrerel.mcm.ScriptManager
 
 			Logger.log("Right Connected!");
 			NetworkStream RightStream = RightClient.GetStream();
-			Object obj = Serializer.deserializeObject(RightStream);
-			RightRequestItem RightRequest = (RightRequestItem)obj;
+			Object obj = null;
+			try
+			{
+				obj = Serializer.deserializeObject(RightStream);
+			}
+			catch (Exception e) when (!(e is EndOfStreamException))
+			{
+				// a malformed request is dropped below; a connection closed before any request still ends the server
+			}
+			RightRequestItem RightRequest = obj as RightRequestItem;
+			if (RightRequest == null || RightRequest.SessionId == null)
+			{
+				RightClient.Close();
+				return;
+			}
 
-			// look up the process pair for the session id
+			// look up the process pair for the session id, under the table's lock so that a session gets one pair
+			Monitor.Enter(sessionIdToProcessPair);
             ProcessPair pp = (ProcessPair) sessionIdToProcessPair[RightRequest.SessionId];
 			if (pp == null)
 			{
                 Logger.log("-- right: creating a process pair for session id " + RightRequest.SessionId);
 
-                Monitor.Enter(sessionIdToProcessPair);
                 pp = new ProcessPair();
                 sessionIdToProcessPair[RightRequest.SessionId] = pp;
-                Monitor.Exit(sessionIdToProcessPair);
 			}
+			Monitor.Exit(sessionIdToProcessPair);
 
 			// One request of a session at a time: both sides share the pair's fields
 			Monitor.Enter(pp);
@@ -82,24 +96,38 @@ namespace com.alrerel.mcm.ScriptManager
 			Logger.log("Left Connected!");
 
 			NetworkStream LeftStream = LeftClient.GetStream();
-			Object obj = Serializer.deserializeObject(LeftStream);
-			LeftRequestItem LeftRequest = (LeftRequestItem)obj;
-			if (LeftRequest.Action == "exit")
+			Object obj = null;
+			try
+			{
+				obj = Serializer.deserializeObject(LeftStream);
+			}
+			catch (Exception e) when (!(e is EndOfStreamException))
+			{
+				// a malformed request is dropped below; a connection closed before any request still ends the server
+			}
+			LeftRequestItem LeftRequest = obj as LeftRequestItem;
+			// only a client on this machine may stop the server; elsewhere exit is an unknown action
+			if (LeftRequest != null && LeftRequest.Action == "exit" && IPAddress.IsLoopback(((IPEndPoint)LeftClient.Client.RemoteEndPoint).Address))
 			{
 				Close();
 				Environment.Exit(0);
 			}
-			//try to find an existing session
+			if (LeftRequest == null || LeftRequest.SessionId == null)
+			{
+				LeftClient.Close();
+				return;
+			}
+			//try to find an existing session, under the table's lock so that a session gets one pair
+			Monitor.Enter(sessionIdToProcessPair);
             ProcessPair pp = (ProcessPair) sessionIdToProcessPair[LeftRequest.SessionId];
 			if (pp == null)
 			{
 				Logger.log("left about to create pp for " + LeftRequest.SessionId);
 
-				Monitor.Enter(sessionIdToProcessPair);
 				pp = new ProcessPair();
 				sessionIdToProcessPair[LeftRequest.SessionId] = pp;
-				Monitor.Exit(sessionIdToProcessPair);
 			}
+			Monitor.Exit(sessionIdToProcessPair);
 
 			// One request of a session at a time: both sides share the pair's fields
 			Monitor.Enter(pp);

@@ -37,7 +37,7 @@ public class SerializableStackTrace
 	}
 
 	public SerializableStackTrace(Exception e)
-		: this(new StackTrace(e, 1, fNeedFileInfo: true))
+		: this(new StackTrace(e, fNeedFileInfo: true))
 	{
 	}
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters;
@@ -12,6 +13,25 @@ namespace com.alrerel.mcm.ScriptManagerClientCommon
     {
         public Serializer()
         {
+        }
+
+        /// <summary>
+        /// Admits only the types the request and response items carry: this library's and
+        /// ScriptManagerCompiledCommon's, strings, primitives, Hashtable, ArrayList and arrays of these.
+        /// </summary>
+        class ItemTypesBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                Type t = type;
+                while (t != null && t.IsArray)
+                    t = t.GetElementType();
+                if (t == null || !(t.Assembly == typeof(Serializer).Assembly || t.Assembly == typeof(com.alrerel.mcm.ScriptManagerCompiledCommon.SerializableDV).Assembly
+                    || t.IsPrimitive || t == typeof(string) || t == typeof(object) || t == typeof(Hashtable) || t == typeof(ArrayList)))
+                    throw new SerializationException("Type " + typeName + " is not part of a script manager message");
+                return type;
+            }
         }
 
         
@@ -29,6 +49,7 @@ namespace com.alrerel.mcm.ScriptManagerClientCommon
                 MemoryStream memStream = new MemoryStream(buffer);
                 memStream.Seek(0, SeekOrigin.Begin);
                 IFormatter formatter = new SoapFormatter();
+                formatter.Binder = new ItemTypesBinder();
                 Object root = (Object)formatter.Deserialize(memStream);
                 memStream.Close();
                 return root;
