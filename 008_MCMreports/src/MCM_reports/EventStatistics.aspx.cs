@@ -199,9 +199,9 @@ namespace MCM_reports
 		private string GetApplicationHome()
 		{
 			string subKey = @"Software\Metaphor Solutions\MCM" + ConfigurationSettings.AppSettings["MCMVersion"];
-			RegistryKey mcmKey = Registry.LocalMachine.OpenSubKey(subKey);
 			// The trailing backslash lets callers append file names directly.
-			return mcmKey.GetValue("Home").ToString() + @"\";
+			using (RegistryKey mcmKey = Registry.LocalMachine.OpenSubKey(subKey))
+				return mcmKey.GetValue("Home").ToString() + @"\";
 		}
 	}
 }

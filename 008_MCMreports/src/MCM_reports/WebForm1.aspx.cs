@@ -192,8 +192,8 @@ namespace MCM_reports
 		private string GetApplicationHome()
 		{
 			string subKey = @"Software\Metaphor Solutions\MCM" + ConfigurationSettings.AppSettings["MCMVersion"];
-			RegistryKey mcmKey = Registry.LocalMachine.OpenSubKey(subKey);
-			return mcmKey.GetValue("Home").ToString() + @"\";
+			using (RegistryKey mcmKey = Registry.LocalMachine.OpenSubKey(subKey))
+				return mcmKey.GetValue("Home").ToString() + @"\";
 		}
 	}
 }

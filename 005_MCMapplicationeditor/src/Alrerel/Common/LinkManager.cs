@@ -89,8 +89,8 @@ namespace Alrerel.Common
 		{
 			string registryKeyPath = @"Software\Metaphor Solutions\MCM" + ConfigurationSettings.AppSettings["MCMVersion"];
 
-			Microsoft.Win32.RegistryKey hklmKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(registryKeyPath);
-			return hklmKey.GetValue("Home").ToString() + @"\";
+			using (Microsoft.Win32.RegistryKey hklmKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(registryKeyPath))
+				return hklmKey.GetValue("Home").ToString() + @"\";
 		}
 
 		/// <summary>

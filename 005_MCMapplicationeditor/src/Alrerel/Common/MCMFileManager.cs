@@ -225,10 +225,10 @@ namespace Alrerel.Common
         private static string GetApplicationHome()
         {
             string registryKey = "Software\\Metaphor Solutions\\MCM" + ConfigurationSettings.AppSettings["MCMVersion"];
-            RegistryKey key = Registry.LocalMachine.OpenSubKey(registryKey);
             // The install home comes from HKLM, under a key whose name ends with the MCMVersion
             // setting; the result always ends with a backslash.
-            return key.GetValue("Home").ToString() + "\\";
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(registryKey))
+                return key.GetValue("Home").ToString() + "\\";
         }
     }
 }
