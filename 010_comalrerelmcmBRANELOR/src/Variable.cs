@@ -337,7 +337,7 @@ namespace com.alrerel.mcm.BRANELOR
                     variable_value[i]= variable_value[i].Replace("'","''");
                     variable_value[i] = variable_value[i].Replace(@"\",@"\\");
                     sb.Append(",'"+variable_value[i]+"'");
-                    sb.Append(","+confidence[i].ToString());
+                    sb.Append(","+confidence[i].ToString(System.Globalization.CultureInfo.InvariantCulture));
                 }
 
                 for(int i=nbest;i<5;i++)
@@ -354,7 +354,7 @@ namespace com.alrerel.mcm.BRANELOR
                     variable_value[i]= variable_value[i].Replace("'","''");
                     variable_value[i] = variable_value[i].Replace(@"\",@"\\");
                     sb.Append(",nbest_value"+j.ToString()+"='"+variable_value[i]+"'");
-                    sb.Append(",nbest_confidence"+j.ToString()+"="+confidence[i].ToString());
+                    sb.Append(",nbest_confidence"+j.ToString()+"="+confidence[i].ToString(System.Globalization.CultureInfo.InvariantCulture));
                 }
 
                 sb.Append(" WHERE session_id='"+EscapeSql(mSessionID)+"' AND application_name='"+EscapeSql(app_name)+"' AND variable_name='"+EscapeSql(name)+"'");
