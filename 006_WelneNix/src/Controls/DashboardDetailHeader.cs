@@ -176,7 +176,7 @@ namespace WelneNix.Controls
 			}
 			else
 			{
-				return "10";
+				return Constants.REFRESH_RATE_VALUE;
 			}
 		}
 
