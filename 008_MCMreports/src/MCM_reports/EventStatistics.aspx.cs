@@ -79,7 +79,7 @@ namespace MCM_reports
 			for(int i=0;i<n_types;i++)
 			{
 				Series mySeries = new Series();
-				string outcome_event = (string)event_definitions[i];
+				string outcome_event = event_definitions[i];
 				int count = event_calls[i];
 				//This will basically add another bar in the chart
 				mySeries.Elements.Add(new Element(outcome_event, count));

@@ -74,7 +74,7 @@ namespace MCM_reports
 			for(int i=0;i<outcome_list.Count;i++)
 			{
 				Series mySeries = new Series();
-				string outcome_event = (string)outcome_list.GetKey(i).ToString();
+				string outcome_event = outcome_list.GetKey(i).ToString();
 				// Values are read through their string form, so each stored value must format as
 				// an integer.
 				int count = Convert.ToInt32(outcome_list.GetByIndex(i).ToString());
