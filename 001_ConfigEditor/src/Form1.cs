@@ -240,7 +240,7 @@ namespace ConfigEditor
 			this.erase_button.Size = new System.Drawing.Size(120, 23);
 			this.erase_button.TabIndex = 19;
 			this.erase_button.Text = "Erase Status View";
-			this.erase_button.Click += new System.EventHandler(this.button1_Click);
+			this.erase_button.Click += new System.EventHandler(this.erase_button_Click);
 			// 
 			// interface_file_textBox
 			// 
@@ -631,7 +631,7 @@ namespace ConfigEditor
         
         }
 
-        private void button1_Click(object sender, System.EventArgs e)
+        private void erase_button_Click(object sender, System.EventArgs e)
         {
                 richTextBox1.Clear();
         }	
