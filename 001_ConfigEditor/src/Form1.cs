@@ -589,8 +589,6 @@ namespace ConfigEditor
                               // rewritten nor reported.
                               if(changed)
                               {
-                                    string hold1;
-                                    hold1=doc.OuterXml;
                                     // The new content is written beside the file first, so a failed
                                     // write leaves the file as it was; then it takes the file's place.
                                     my_linker.SaveMCMFile(doc,File_info.FullName+".tmp");
