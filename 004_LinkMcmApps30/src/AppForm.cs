@@ -133,8 +133,7 @@ namespace LinkMcmApps30
                 oXmlDocument = oLinkMCM.Link(sFilename);
                 StringWriter sw = new StringWriter();
                 oXmlDocument.Save(sw);
-                String result = sw.ToString();
-                LogTextBox.AppendText(result);
+                LogTextBox.AppendText(sw.ToString());
                 LogTextBox.AppendText("\nDone.");
             }
         }
@@ -176,8 +175,7 @@ namespace LinkMcmApps30
                         XmlDocument oXmlDocument = oLinkMCM.Link(file.FullName);
                         StringWriter sw = new StringWriter();
                         oXmlDocument.Save(sw);
-                        String result1 = sw.ToString();
-                        LogTextBox.AppendText(result1);
+                        LogTextBox.AppendText(sw.ToString());
                     }
                 }
                 LogTextBox.AppendText("\nDone.");
