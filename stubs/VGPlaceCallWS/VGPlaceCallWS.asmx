@@ -1,5 +1,5 @@
 <%@ WebService Language="C#" Class="VGPlaceCallWS" %>
-// Plain stand-in for the voice gateway's call-placement service, for 007's example and tests (serve with start-web.sh).
+// Plain stand-in for the voice gateway's call-placement service, for VGPlaceCall's example and tests (serve with start-web.sh).
 using System.Collections.Generic;
 using System.Web.Services;
 using System.Xml.Serialization;
