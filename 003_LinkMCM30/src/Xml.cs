@@ -696,7 +696,7 @@ namespace LinkMCM30
 			value_nodes = doc.SelectNodes("//prompt_list/prompt");
 			if(value_nodes != null && value_nodes.Count > 0)
 			{
-				string external_dialog_name;
+				string prompt_name;
 				string text;
 				bool has_prompt;
 				string variable;
@@ -715,8 +715,8 @@ namespace LinkMCM30
 					sb_prompt.Append("'"+EscapeSqlText(mLinkMCM.mCurrentApplicationName) + "',");
 
 					node = prompt_node.SelectSingleNode("name");
-					external_dialog_name = node.InnerText;
-					sb_prompt.Append("'"+EscapeSqlText(external_dialog_name)+"'");
+					prompt_name = node.InnerText;
+					sb_prompt.Append("'"+EscapeSqlText(prompt_name)+"'");
 					
 					node = prompt_node.SelectSingleNode("say");
 					// When "say" is present, say_variable is stored empty. When only say_variable
@@ -742,7 +742,7 @@ namespace LinkMCM30
 					// WriteError and gets no row. Loading continues.
 					if(!has_prompt)
 					{
-						mLinkMCM.WriteError("Prompt "+external_dialog_name+" in the "+mLinkMCM.mCurrentApplicationName+" application does not have either an entry for 'say' or 'say_variable'","",0);
+						mLinkMCM.WriteError("Prompt "+prompt_name+" in the "+mLinkMCM.mCurrentApplicationName+" application does not have either an entry for 'say' or 'say_variable'","",0);
 					}
 					else
 					{
@@ -819,7 +819,7 @@ namespace LinkMCM30
 			value_nodes = doc.SelectNodes("//script_list/script");
 			if(value_nodes != null && value_nodes.Count > 0)
             {
-				string external_dialog_name;
+				string script_name;
 				string variable;
 				string list;
 				string recognition_concept;
@@ -830,8 +830,8 @@ namespace LinkMCM30
 					sb_script.Append("'" + EscapeSqlText(mLinkMCM.mCurrentApplicationName) + "'");
 
 					node = script_node.SelectSingleNode("name");
-					external_dialog_name = node.InnerText;
-					sb_script.Append(",'"+EscapeSqlText(external_dialog_name)+"'");
+					script_name = node.InnerText;
+					sb_script.Append(",'"+EscapeSqlText(script_name)+"'");
 
 					node = script_node.SelectSingleNode("set_dependent_variable");
 					if(node == null) sb_script.Append(",''");
