@@ -118,8 +118,7 @@ namespace com.alrerel.mcm.BRANELOR
 		public string ProcessRequest(NameValueCollection request, string asp_url)
 		{
 			mASP_URL = asp_url;
-			Uri _url = new Uri(asp_url);
-			mSpeechUrlHome = _url.GetLeftPart(UriPartial.Authority);
+			mSpeechUrlHome = new Uri(asp_url).GetLeftPart(UriPartial.Authority);
 			try
 			{
 				string _session_id = request["session_id"];
@@ -207,13 +206,12 @@ namespace com.alrerel.mcm.BRANELOR
 		public string ContinueSession(NameValueCollection request)
 		{
 			string _session_id = request["session_id"];
-			DataRow _row = null;
 			OdbcDataAdapter _adapter = new OdbcDataAdapter(Command(mDB.SessionDB, "SELECT * FROM sessions s JOIN current_dialog c ON c.session_id = s.session_id WHERE s.session_id = ?", _session_id));
 			DataTable _table = new DataTable();
 			_adapter.Fill(_table);
 			if (_table.Rows.Count == 0)
 				throw new Exception("Error: no session " + _session_id);
-			_row = _table.Rows[0];
+			DataRow _row = _table.Rows[0];
 			mSessionID = _session_id;
 			mVariable.mSessionID = mSessionID;
 			OpenApplication(_row["application"].ToString());

@@ -608,8 +608,7 @@ namespace com.alrerel.mcm.BRANELOR {
                         mSayString = mInterface.mResponse.sayVariable[mPromptIndex].getVal();
                     else
                         mSayString = mInterface.mDialog.Prompts[mPromptIndex].Say;
-                    string temp = ProcessVXMLResponse(mPromptIndex, mSayString, mInterface.mDialog.Prompts[mPromptIndex].SayAudio);
-                    mOutput.Append(temp);
+                    mOutput.Append(ProcessVXMLResponse(mPromptIndex, mSayString, mInterface.mDialog.Prompts[mPromptIndex].SayAudio));
                     mOutput.Append("\t</block>\n");
                     selectString = this.save_recorded_audio;
                     selectString = selectString.Replace("<audio_vxml_url/>", mInterface.mSaveUtteranceVXMLUrl);
@@ -627,7 +626,7 @@ namespace com.alrerel.mcm.BRANELOR {
 
                     // grab number from value assigned in ProcessVXML
                     //Always string var
-                    sdv = (com.alrerel.mcm.ScriptManagerCompiledCommon.SerializableDV)mInterface.mResponse.StringVars[0];
+                    sdv = mInterface.mResponse.StringVars[0];
                     String number = sdv.getVal();
                     if (number != null && number.Length > 0) {
                         // clean up number to correct format
@@ -696,8 +695,7 @@ namespace com.alrerel.mcm.BRANELOR {
             if (mInterface.mRecognitionExists) {
                 //Find the orientation field and add it in
                 if (mInterface.mDisableFlexibleDialog == false && mInterface.mDialog.DisableOrientRecognition == false) {
-                    string tORVO = mInterface.GetOrientGrammarFromDatabase(mInterface.mCurrentApplicationName);
-                    mOutput.Append(tORVO);
+                    mOutput.Append(mInterface.GetOrientGrammarFromDatabase(mInterface.mCurrentApplicationName));
                 }
                 mOutput.Append(this.field);
             } else //We got no speech recognition
@@ -714,8 +712,7 @@ namespace com.alrerel.mcm.BRANELOR {
                     mSayString = mInterface.mResponse.sayVariable[k].getVal();
                 else
                     mSayString = mInterface.mDialog.Prompts[k].Say;
-                string temp = this.ProcessVXMLResponse(k, mSayString, mInterface.mDialog.Prompts[k].SayAudio);
-                mOutput.Append(temp);
+                mOutput.Append(this.ProcessVXMLResponse(k, mSayString, mInterface.mDialog.Prompts[k].SayAudio));
             } //else
 
             //here is the field for the different recognition attributes
@@ -965,7 +962,6 @@ namespace com.alrerel.mcm.BRANELOR {
             string variableValue;
             string mAudioString = null;
             int mResponseLower = 0;
-            int tLower = mResponseLower;
             int audioIndex = 0;
 
             RawResponse = RawResponse.Trim();
@@ -1244,7 +1240,6 @@ namespace com.alrerel.mcm.BRANELOR {
             mOutput.Replace("<asp_url/>", mInterface.mASP_URL);
 
             //get the prompt from passed argument
-            string temp = null;
             string tempPrompt = block;
             tempPrompt += this.prompt;
             error_description = error_description.Replace("_", " ");
