@@ -486,12 +486,12 @@ namespace com.alrerel.mcm.BRANELOR
 		// The url below audio/ of a local audio path, in the default language unless under sounds
 		public string GetAudioUrlFromLocalPath(string local_path)
 		{
-			string _home = "audio\\";
-			int _index = local_path.LastIndexOf(_home);
+			string _audio_folder = "audio\\";
+			int _index = local_path.LastIndexOf(_audio_folder);
 			string _url = local_path;
 			if (_index >= 0)
 			{
-				_url = local_path.Substring(_index + _home.Length);
+				_url = local_path.Substring(_index + _audio_folder.Length);
 				_index = _url.IndexOf("\\");
 				string _language = _url.Substring(0, _index);
 				if (_language != "sounds" && _language != mDefaultLanguage)

@@ -997,10 +997,10 @@ namespace com.alrerel.mcm.BRANELOR {
                         //If the variable contains a '.' its a single Nbest count
                         int mIndex = tempResponse.IndexOf(".");
                         if (mIndex >= 0) {
-                            string templv = tempResponse.Substring(0, mIndex);
+                            string variableName = tempResponse.Substring(0, mIndex);
                             mIndex++;       // consume the period
-                            string templa = tempResponse.Substring(mIndex, tempResponse.Length - mIndex);
-                            int tempIndex = Convert.ToInt32(templa);
+                            string indexString = tempResponse.Substring(mIndex, tempResponse.Length - mIndex);
+                            int tempIndex = Convert.ToInt32(indexString);
                             //Pull the String properties up as usual
                             com.alrerel.mcm.ScriptManagerCompiledCommon.NBestVar nbv = (com.alrerel.mcm.ScriptManagerCompiledCommon.NBestVar)mInterface.mResponse.
                                                                    embeddedPromptVariables[i_prompt][mCounter++];
