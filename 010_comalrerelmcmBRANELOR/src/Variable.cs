@@ -340,7 +340,7 @@ namespace com.alrerel.mcm.BRANELOR
                     sb.Append(","+confidence[i].ToString(System.Globalization.CultureInfo.InvariantCulture));
                 }
 
-                for(int i=nbest;i<5;i++)
+                for(int i=nbest;i<MAX_NBEST;i++)
                     sb.Append(",'',0");
 
                 sb.Append( " , '"+EscapeSql(mSessionID)+"' , '"+EscapeSql(app_name)+"' , '"+EscapeSql(name)+"')");
