@@ -278,7 +278,7 @@ namespace com.alrerel.mcm.BRANELOR
 					_say_with_variables = mInterface.mResponse.sayVariable[i_prompt].getVal();
 				else
 					_say_with_variables = mInterface.mDialog.Prompts[i_prompt].Say;
-				// ProcessHTMLResponse always returns null in the shown code and reports errors by
+				// ProcessHTMLResponse always returns null and reports errors by
 				// throwing, so the "Bad prompt" branch only runs if that changes.
 				string _output_exception = ProcessHTMLResponse(i_prompt, _say_with_variables, out _response);
 				if (_output_exception != null)

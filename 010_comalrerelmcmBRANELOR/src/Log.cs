@@ -18,7 +18,7 @@ namespace com.alrerel.mcm.BRANELOR
 		/// <summary>
 		/// Initializes a new instance of the <see cref="Log"/> class.
 		/// </summary>
-		/// <param name="cInterface">C interface.</param>
+		/// <param name="cInterface">The interface of the call.</param>
 		public Log(Interface cInterface)
 		{
 			mInterface = cInterface;

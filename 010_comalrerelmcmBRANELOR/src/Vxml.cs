@@ -1147,7 +1147,7 @@ namespace com.alrerel.mcm.BRANELOR {
 
         #endregion MainMethods
 
-        #region OtherwiseMethods
+        #region Miscellaneous
         /***********************************************************************
          * 
          * This method handles the hangup request and just adds in the disconnect

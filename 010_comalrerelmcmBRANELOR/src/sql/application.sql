@@ -1,4 +1,4 @@
--- Call log tables of one application database (010 BRANELOR), beside the tables of the linker.
+-- Call log tables of one application database (the BRANELOR runtime), beside the tables of the linker.
 CREATE TABLE IF NOT EXISTS event_log (
   date_time DATETIME,
   event TEXT

@@ -1,4 +1,4 @@
--- Session database metaphor_sessions30: the state of the running calls (010 BRANELOR).
+-- Session database metaphor_sessions30: the state of the running calls (the BRANELOR runtime).
 CREATE TABLE IF NOT EXISTS sessions (
   session_id VARCHAR(64) NOT NULL PRIMARY KEY,
   application VARCHAR(128),
