@@ -584,15 +584,13 @@ namespace LinkMCM30
 						else
 						{
 							// else default to MAX_CACHE_DURATION
-							int max_cache = mLinkMCM.MAX_CACHE_DURATION;
-							sb_recognition.Append(","+max_cache.ToString());
+							sb_recognition.Append(","+mLinkMCM.MAX_CACHE_DURATION.ToString());
 						}
 					}
 					else
 					{
 						// else default to MAX_CACHE_DURATION
-						int max_cache = mLinkMCM.MAX_CACHE_DURATION;
-						sb_recognition.Append(","+max_cache.ToString());
+						sb_recognition.Append(","+mLinkMCM.MAX_CACHE_DURATION.ToString());
 					}
 					sb_recognition.Append(")");
 					
@@ -704,7 +702,6 @@ namespace LinkMCM30
 				string file_list;
 				string language;
 				string prompt_audio_cache_duration;
-				int max_cache;
 				
 				foreach(XmlNode prompt_node in value_nodes)
 				{
@@ -794,15 +791,13 @@ namespace LinkMCM30
 							else
 							{
 								// else default to MAX_CACHE_DURATION
-								max_cache = mLinkMCM.MAX_CACHE_DURATION;
-								sb_prompt.Append(","+max_cache.ToString());
+								sb_prompt.Append(","+mLinkMCM.MAX_CACHE_DURATION.ToString());
 							}
 						}
 						else
 						{
 							// else default to MAX_CACHE_DURATION
-							max_cache = mLinkMCM.MAX_CACHE_DURATION;
-							sb_prompt.Append(","+max_cache.ToString());
+							sb_prompt.Append(","+mLinkMCM.MAX_CACHE_DURATION.ToString());
 						}
 
 						sb_prompt.Append(")");
