@@ -1,4 +1,4 @@
--- Linker tables of an application database (one per application; the runtime's log tables ship with 010).
+-- Linker tables of an application database (one per application; the runtime keeps its log tables in its own schema).
 CREATE TABLE IF NOT EXISTS variable_list (
   application_name VARCHAR(128) NOT NULL DEFAULT '',
   variable_name VARCHAR(128) NOT NULL DEFAULT '',

@@ -1,4 +1,4 @@
--- Linker tables of the session database metaphor_sessions30 (the runtime's tables ship with 010).
+-- Linker tables of the session database metaphor_sessions30 (the runtime keeps its tables in its own schema).
 CREATE TABLE IF NOT EXISTS app_servers (
   app_server_domain VARCHAR(255) NOT NULL DEFAULT '' PRIMARY KEY,
   machine_name VARCHAR(255) NOT NULL DEFAULT '',
