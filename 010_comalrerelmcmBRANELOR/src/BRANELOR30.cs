@@ -352,20 +352,20 @@ namespace com.alrerel.mcm.BRANELOR
 					RemoveMatchingFiles(_html_debug_folder);
 
 					// Prefix of the generated files
-					string _html_debug_suffix = mInterface.mSessionID + mInterface.mSessionTurn;
-					_html_debug_suffix = "~" + _html_debug_suffix;
+					string _html_debug_prefix = mInterface.mSessionID + mInterface.mSessionTurn;
+					_html_debug_prefix = "~" + _html_debug_prefix;
 					if (mInterface.mKeepSameTurn)
 					{
 						Guid _turn_guid = Guid.NewGuid();
 						// Keeping the same turn would reuse the file names, so the last 12
 						// hexadecimal digits of a new GUID make this turn's debug files unique.
 						string _increment = _turn_guid.ToString().Substring(24,12);
-						_html_debug_suffix += _increment;
+						_html_debug_prefix += _increment;
 					}
 
 					// Output the conversation
 					string _conversation_html_file_abs = _html_debug_folder
-						+ _html_debug_suffix + CONVERSATION_HTML_FILE;
+						+ _html_debug_prefix + CONVERSATION_HTML_FILE;
 					StreamWriter _file = new StreamWriter(_conversation_html_file_abs);
 					_file.Write(_output);
 					_file.Close();
@@ -516,7 +516,7 @@ namespace com.alrerel.mcm.BRANELOR
 
 					// Place in the html output file
 					string _script_html_file = _html_debug_folder
-						+ _html_debug_suffix + SCRIPT_HTML_FILE;
+						+ _html_debug_prefix + SCRIPT_HTML_FILE;
 					_file = new StreamWriter(_script_html_file);
 					_file.Write(_template);
 					_file.Close();
@@ -544,7 +544,7 @@ namespace com.alrerel.mcm.BRANELOR
 					_variable_template.Replace("<variables/>",_variable_values.ToString());
 
 					// Put in the output file
-					string _variable_html_file = _html_debug_folder + _html_debug_suffix + VARIABLE_HTML_FILE;
+					string _variable_html_file = _html_debug_folder + _html_debug_prefix + VARIABLE_HTML_FILE;
 					_file = new StreamWriter(_variable_html_file);
 					_file.Write(_variable_template.ToString());
 					_file.Close();
@@ -554,7 +554,7 @@ namespace com.alrerel.mcm.BRANELOR
 					_stream_reader = File.OpenText(_script_html_file_abs);
 					_output = _stream_reader.ReadToEnd();
 					_stream_reader.Close();
-					_output = _output.Replace("<ID/>",_html_debug_suffix);
+					_output = _output.Replace("<ID/>",_html_debug_prefix);
 				}	// if (mInterface.mEnableHtmlDebug)
 			}
 			return _output;

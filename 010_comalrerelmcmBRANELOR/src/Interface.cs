@@ -306,9 +306,9 @@ namespace com.alrerel.mcm.BRANELOR
 			mSessionTurn++;
 
 			// One value per variable named in the waiting dialog: "askfor(a,b)" takes two
-			int _names = mCurrentDialogName.Split(',').Length;
-			string[] _values = new string[_names];
-			for (int i = 0; i < _names; i++)
+			int _name_count = mCurrentDialogName.Split(',').Length;
+			string[] _values = new string[_name_count];
+			for (int i = 0; i < _name_count; i++)
 				_values[i] = i == 0 && mNBest > 0 ? mUserInput[0] : "";
 			string[] _audios = mAction == "doRecord" ? new string[] { request["audio_file_name"] } : null;
 			CallScriptManager(mAction, 0, false, 0, _values, mRecognitionConfidence, _audios, null);
