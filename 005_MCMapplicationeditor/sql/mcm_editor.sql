@@ -1,4 +1,4 @@
--- Schema of the editor's own database (005): the single-user lock, per-user application folders
+-- Schema of the editor's own database: the single-user lock, per-user application folders
 -- and the phone-recording status the recording service writes.
 CREATE DATABASE IF NOT EXISTS mcm_editor;
 USE mcm_editor;

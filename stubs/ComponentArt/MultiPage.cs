@@ -1,4 +1,4 @@
-// This project's stand-in for ComponentArt.Web.UI.MultiPage and PageView (005 editor): renders every
+// This project's stand-in for ComponentArt.Web.UI.MultiPage and PageView (used by the MCM application editor): renders every
 // PageView as a <div>, the unselected ones hidden (display:none) so their inputs still post back.
 using System.Web.UI;
 using System.Web.UI.WebControls;

@@ -1,4 +1,4 @@
-// This project's stand-in for ComponentArt.Web.UI.TabStrip (005 editor): renders the visible tabs
+// This project's stand-in for ComponentArt.Web.UI.TabStrip (used by the MCM application editor): renders the visible tabs
 // (Text is HTML) as a row; with AutoPostBackOnSelect the enabled ones are postback links carrying
 // their index, and the postback selects that tab and raises ItemSelected.
 using System.Collections.Generic;

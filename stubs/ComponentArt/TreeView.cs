@@ -1,4 +1,4 @@
-// This project's stand-in for ComponentArt.Web.UI.TreeView (005 editor): renders the nodes as nested
+// This project's stand-in for ComponentArt.Web.UI.TreeView (used by the MCM application editor): renders the nodes as nested
 // <ul>/<li> (data-node-id, css class, image, link or text) with a client-side toggle; hidden children
 // unless Expanded. No postback: NodeSelected is declared for the pages' wiring only.
 using System.Collections;

@@ -1,4 +1,4 @@
-// Stand-in for the outside phone-recording service used by the editor's RecordPrompt page (005).
+// Stand-in for the outside phone-recording service used by the editor's RecordPrompt page.
 // It places no call: on POST phone=<number>&voice_gateway=<gateway> it keys a phone_recording_status
 // row by the number's digits (call_initiated), answers 200, then writes a short silent wav under
 // <Home>\recordings and sets the row to success with that file's path (or error with the message).
