@@ -8,7 +8,6 @@ using System.IO;
 using System.Web;
 using System.Web.UI;
 using ComponentArt.Web.UI;
-using Alrerel.webwindows_support;
 using Microsoft.Win32;
 using MCM_application_editor;
 using MCM_application_editor.Classes;
