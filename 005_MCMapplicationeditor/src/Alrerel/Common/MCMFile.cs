@@ -81,9 +81,9 @@ namespace Alrerel.Common
 			get
 			{
 				if (defaultLanguage != null && defaultLanguage.Length > 0)
-					return String.Format("{0}\\{1}\\{2}", GetApplicationHome() + ConfigurationSettings.AppSettings["MCMAudioRoot"], defaultLanguage, name);
+					return String.Format("{0}\\{1}\\{2}", GetApplicationHome() + ConfigurationSettings.AppSettings[Constants.MCM_AUDIO_ROOT], defaultLanguage, name);
 				else
-					return String.Format("{0}\\{1}", GetApplicationHome() + ConfigurationSettings.AppSettings["MCMAudioRoot"], name);
+					return String.Format("{0}\\{1}", GetApplicationHome() + ConfigurationSettings.AppSettings[Constants.MCM_AUDIO_ROOT], name);
 			}
 		}
 
