@@ -96,7 +96,7 @@ namespace Alrerel.Common
 		{
 			string path = "Software\\Metaphor Solutions\\MCM" + ConfigurationSettings.AppSettings["MCMVersion"];
 			// Throws if the registry key or its Home value is absent; the trailing backslash is
-			// part of the settings key prefix built from it.
+			// the separator before the folder settings joined to it.
 			using (RegistryKey softwareKey = Registry.LocalMachine.OpenSubKey(path))
 				return softwareKey.GetValue("Home").ToString() + @"\";
 
