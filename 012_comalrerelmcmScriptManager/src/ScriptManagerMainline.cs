@@ -4,7 +4,7 @@ namespace com.alrerel.mcm.ScriptManager
     using com.alrerel.mcm.ScriptManagerClientCommon;
     using System.Configuration;
 
-    public class ZallaLio
+    public class ScriptManagerMainline
     {
         [STAThread]
         static void Main(string[] args)
