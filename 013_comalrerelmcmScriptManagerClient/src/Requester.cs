@@ -43,8 +43,7 @@ public class Requester
 			c = new TcpClient("localhost", port);
 			NetworkStream netStream = c.GetStream();
 			Serializer.serializeObject(netStream, request);
-			object serverObject = Serializer.deserializeObject(netStream);
-			LeftResponseItem result = (LeftResponseItem)serverObject;
+			LeftResponseItem result = (LeftResponseItem)Serializer.deserializeObject(netStream);
 			netStream.Close();
 			return result;
 		}
@@ -120,8 +119,7 @@ public class Requester
 			NetworkStream netStream = c.GetStream();
 			Serializer.serializeObject(netStream, request);
 			netStream.Flush();
-			object serverResponse = Serializer.deserializeObject(netStream);
-			RightResponseItem result = (RightResponseItem)serverResponse;
+			RightResponseItem result = (RightResponseItem)Serializer.deserializeObject(netStream);
 			netStream.Close();
 			return result;
 		}

@@ -17,8 +17,7 @@ public class ScriptManagerCallbackInterface : CallbackInterface
 
 	public override CallbackInterface doClone(MetaphorBase pmb)
 	{
-		ScriptManagerCallbackInterface smci = new ScriptManagerCallbackInterface(sessionId, pmb);
-		return smci;
+		return new ScriptManagerCallbackInterface(sessionId, pmb);
 	}
 
 	protected SerializableStackTrace getStackTrace()
