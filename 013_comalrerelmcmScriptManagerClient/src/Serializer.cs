@@ -50,7 +50,7 @@ namespace com.alrerel.mcm.ScriptManagerClientCommon
                 memStream.Seek(0, SeekOrigin.Begin);
                 IFormatter formatter = new SoapFormatter();
                 formatter.Binder = new ItemTypesBinder();
-                Object root = (Object)formatter.Deserialize(memStream);
+                Object root = formatter.Deserialize(memStream);
                 memStream.Close();
                 return root;
             }
