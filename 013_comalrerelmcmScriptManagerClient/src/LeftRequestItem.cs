@@ -241,6 +241,6 @@ public class LeftRequestItem
 
 	public LeftRequestItem()
 	{
-		CallerHangup = (ApplicationHangup = (NoCallerInput = (NoCallerInputAbort = (InternalError = (ApplicationAbortTransfer = (PhoneTransfer = (BridgeCall = (NoRecognitionMatch = (NoRecognitionAbort = false)))))))));
+		CallerHangup = ApplicationHangup = NoCallerInput = NoCallerInputAbort = InternalError = ApplicationAbortTransfer = PhoneTransfer = BridgeCall = NoRecognitionMatch = NoRecognitionAbort = false;
 	}
 }
