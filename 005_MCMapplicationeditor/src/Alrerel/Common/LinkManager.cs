@@ -466,15 +466,15 @@ namespace Alrerel.Common
 			}
 		}
 
-		private void ReplaceSayNodes(XmlNode mcmDialogNode, XmlNode deltaDialogNode, string sayNodeName, string sayAudioListNodeName, string sayAudioFileName, XmlDocument mcmFile)
+		private void ReplaceSayNodes(XmlNode mcmPromptNode, XmlNode deltaPromptNode, string sayNodeName, string sayAudioListNodeName, string sayAudioFileName, XmlDocument mcmFile)
 		{
-			XmlNode oldSayNode = mcmDialogNode.SelectSingleNode(sayNodeName);
-			XmlNode newSayNode = deltaDialogNode.SelectSingleNode(sayNodeName);
+			XmlNode oldSayNode = mcmPromptNode.SelectSingleNode(sayNodeName);
+			XmlNode newSayNode = deltaPromptNode.SelectSingleNode(sayNodeName);
 
 			oldSayNode.InnerText = newSayNode.InnerText;
 
-			XmlNode oldSayAudioListNode = mcmDialogNode.SelectSingleNode(sayAudioListNodeName);
-			XmlNode newSayAudioListNode = deltaDialogNode.SelectSingleNode(sayAudioListNodeName);
+			XmlNode oldSayAudioListNode = mcmPromptNode.SelectSingleNode(sayAudioListNodeName);
+			XmlNode newSayAudioListNode = deltaPromptNode.SelectSingleNode(sayAudioListNodeName);
 
 			// The audio list is rebuilt from elements owned by the project document, since nodes
 			// from the change file cannot be inserted into it.
@@ -487,7 +487,7 @@ namespace Alrerel.Common
 				sayAudioListElement.AppendChild(sayAudioFileElement);
 			}
 
-			mcmDialogNode.ReplaceChild(sayAudioListElement, oldSayAudioListNode);
+			mcmPromptNode.ReplaceChild(sayAudioListElement, oldSayAudioListNode);
 		}
 
 		private XmlDocument GetDecryptedFile(string filePath)

@@ -298,11 +298,11 @@ namespace Alrerel.Common
 			return prompt;
 		}
 
-		private void PopulateTextPartWavFiles(XmlNode dialogNode, ArrayList textParts, string xPathQuery, MCMPrompt dialog)
+		private void PopulateTextPartWavFiles(XmlNode promptNode, ArrayList textParts, string xPathQuery, MCMPrompt prompt)
 		{
 			// The n-th wav node goes to the n-th text or punctuation part; variable parts get
 			// none.
-			XmlNodeList wavNodeList = dialogNode.SelectNodes(xPathQuery);
+			XmlNodeList wavNodeList = promptNode.SelectNodes(xPathQuery);
 
 			int sampleCount = 0;
 			int populateCount = 0;
@@ -327,7 +327,7 @@ namespace Alrerel.Common
 			// More wav nodes than text parts makes the counts differ, which throws. Fewer wav
 			// nodes is accepted.
 			if (populateCount != sampleCount)
-				throw new Exception("Number of wav file nodes did not patch number of parsed text counts in dialog " + dialog.Name);
+				throw new Exception("Number of wav file nodes did not patch number of parsed text counts in dialog " + prompt.Name);
 		}
 
 		// This function generates the actual prompt. It parses out the non-literal
