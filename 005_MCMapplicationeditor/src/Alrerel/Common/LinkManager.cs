@@ -493,9 +493,7 @@ namespace Alrerel.Common
 		private XmlDocument GetDecryptedFile(string filePath)
 		{
 			LinkMCM30.LinkMCM linkMcm = new LinkMCM30.LinkMCM();
-			XmlDocument xdoc = linkMcm.DecryptMCMFile(filePath);
-
-			return xdoc;
+			return linkMcm.DecryptMCMFile(filePath);
 		}
 		
 		/// <summary>
@@ -520,7 +518,6 @@ namespace Alrerel.Common
 
 				if (variable.TempWavFile.Length > 0)
 				{
-					string audioFolder = GetApplicationAudioFolder(mcmFile);
 					tempWavFileNode.InnerText = string.Format("{0}{1}", GetApplicationAudioFolder(mcmFile), variable.TempWavFile);
 					tempWavFiles.Add(variable.TempWavFile);
 				}

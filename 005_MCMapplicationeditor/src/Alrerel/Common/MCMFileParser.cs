@@ -251,10 +251,9 @@ namespace Alrerel.Common
 			foreach (XmlNode promptNameNode in promptNameList)
 			{
 				string promptName = promptNameNode.InnerText;
-				string promptDisplayName = "";
 				// A dialog holds two prompt slots; a third prompt_name would overrun the array.
 				// Only the name is set here; the content is filled in later.
-				dialog.Prompts[count++].SetPromptName(promptName, promptDisplayName);
+				dialog.Prompts[count++].SetPromptName(promptName, "");
 			}
 
 			return dialog;
@@ -578,9 +577,7 @@ namespace Alrerel.Common
 				displayName = GetFunctionDisplayName(functionName);
 			}
 
-			MCMFunction mcmFunction = new MCMFunction(functionName, displayName, function, mcmFile);
-
-			return mcmFunction;
+			return new MCMFunction(functionName, displayName, function, mcmFile);
 		}
 	
         private string GetFunctionDisplayName(string name)

@@ -72,8 +72,7 @@ namespace Alrerel.Common
 			MCMPrompt prompt = new MCMPrompt(this.name, this.displayName, this.mcmFile, id, false);
 			foreach (TextPart part in this.sayTextParts)
 			{
-				TextPart newTextPart = new TextPart(part.Name, part.Text, part.WavFile, part.Type);
-				prompt.AddSayTextPart(newTextPart);
+				prompt.AddSayTextPart(new TextPart(part.Name, part.Text, part.WavFile, part.Type));
 			}
 
 			return prompt;
