@@ -159,7 +159,7 @@ namespace Alrerel.Common
 			{
 				try
 				{
-					DirectoryInfo directoryInfo = Directory.CreateDirectory(path);
+					Directory.CreateDirectory(path);
 				}
 				catch (Exception e)
 				{
