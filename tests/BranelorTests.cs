@@ -132,7 +132,7 @@ public class BranelorTests : IClassFixture<BranelorFixture>
 	public void LicenseCheckWritesNo()
 	{
 		string answer = Path.GetTempFileName();
-		var run = Process.Start(new ProcessStartInfo("mono", "002_MCMLicenseCheck/bin/MCMLicenseCheck.exe " + App + " " + answer)
+		var run = Process.Start(new ProcessStartInfo("mono", "MCMLicenseCheck/bin/MCMLicenseCheck.exe " + App + " " + answer)
 			{ WorkingDirectory = ScriptManagerFixture.Root, UseShellExecute = false });
 		run.WaitForExit();
 		Assert.Equal("no", File.ReadAllText(answer).Trim());
