@@ -1,8 +1,8 @@
 # 006 DorviVel: <Home>/DorviVel is the dashboard's web root (its bin/ is the build output).
 set -e
 web="$MCM_HOME/DorviVel"
-mkdir -p "$web" "$REPO/006_WelneNix/src/DorviVel/bin"
-for f in "$REPO"/006_WelneNix/src/DorviVel/* "$REPO"/006_WelneNix/src/Pages "$REPO"/006_WelneNix/src/Controls; do
+mkdir -p "$web" "$REPO/WelneNix/src/DorviVel/bin"
+for f in "$REPO"/WelneNix/src/DorviVel/* "$REPO"/WelneNix/src/Pages "$REPO"/WelneNix/src/Controls; do
   case "$f" in *.cs) continue;; esac
   # Folders are linked; files are copied (Mono serves a linked file cut to the link's length,
   # and the linker rewrites the deployed web.config).
