@@ -2,8 +2,8 @@
 # AppDropDown lists the folders of registry MySQL Location + "data": <Home>/mysql/data links to MariaDB's datadir.
 set -e
 web="$MCM_HOME/MCM_reports"
-mkdir -p "$web" "$REPO/008_MCMreports/src/MCM_reports/bin" "$MCM_HOME/mysql"
-for f in "$REPO"/008_MCMreports/src/MCM_reports/* "$REPO"/008_MCMreports/src/Reports; do
+mkdir -p "$web" "$REPO/MCM_reports/src/MCM_reports/bin" "$MCM_HOME/mysql"
+for f in "$REPO"/MCM_reports/src/MCM_reports/* "$REPO"/MCM_reports/src/Reports; do
   case "$f" in *.cs) continue;; esac
   if [ -d "$f" ]; then ln -sfn "$f" "$web/$(basename "$f")"; else cp --remove-destination "$f" "$web/"; fi
 done
