@@ -2,11 +2,11 @@
 # build output; the html templates are read there) with the debugger's images in <Home>/images.
 set -e
 mariadb -e "CREATE DATABASE IF NOT EXISTS metaphor_sessions30 CHARACTER SET utf8mb4"
-mariadb metaphor_sessions30 < "$REPO/010_comalrerelmcmBRANELOR/src/sql/session.sql"
+mariadb metaphor_sessions30 < "$REPO/com.alrerel.mcm.BRANELOR/src/sql/session.sql"
 web="$MCM_HOME/BRANELOR_html30"
-mkdir -p "$web" "$REPO/010_comalrerelmcmBRANELOR/BRANELOR_html30/bin"
-for f in "$REPO"/010_comalrerelmcmBRANELOR/BRANELOR_html30/*; do
+mkdir -p "$web" "$REPO/com.alrerel.mcm.BRANELOR/BRANELOR_html30/bin"
+for f in "$REPO"/com.alrerel.mcm.BRANELOR/BRANELOR_html30/*; do
   # Folders are linked; files are copied (Mono serves a linked file cut to the link's length).
   if [ -d "$f" ]; then ln -sfn "$f" "$web/$(basename "$f")"; else cp --remove-destination "$f" "$web/"; fi
 done
-ln -sfn "$REPO/010_comalrerelmcmBRANELOR/images" "$MCM_HOME/images"
+ln -sfn "$REPO/com.alrerel.mcm.BRANELOR/images" "$MCM_HOME/images"

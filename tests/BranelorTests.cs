@@ -45,7 +45,7 @@ public class BranelorFixture : IDisposable
 		Directory.Delete(dir, true);
 		Sql("mysql", "DROP DATABASE IF EXISTS " + app);
 		Sql("mysql", "CREATE DATABASE " + app);
-		foreach (string part in new[] { "010_comalrerelmcmBRANELOR", "LinkMCM30" })
+		foreach (string part in new[] { "com.alrerel.mcm.BRANELOR", "LinkMCM30" })
 			foreach (string statement in Regex.Replace(File.ReadAllText(Path.Combine(ScriptManagerFixture.Root, part, "src", "sql", "application.sql")), "--.*", "").Split(';'))
 				if (statement.Trim().Length > 0)
 					Sql(app, statement);

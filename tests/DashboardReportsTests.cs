@@ -27,7 +27,7 @@ public class DashboardReportsFixture : IDisposable
 		{
 			Mariadb("", "DROP DATABASE IF EXISTS " + db + "; CREATE DATABASE " + db);
 			string kind = db == "drtest_app" ? "application" : "session";
-			foreach (string part in new[] { "LinkMCM30", "010_comalrerelmcmBRANELOR" })
+			foreach (string part in new[] { "LinkMCM30", "com.alrerel.mcm.BRANELOR" })
 				Mariadb(db, File.ReadAllText(Path.Combine(root, part, "src/sql", kind + ".sql")));
 		}
 	}
