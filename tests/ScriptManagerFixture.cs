@@ -53,7 +53,7 @@ public class ScriptManagerFixture : IDisposable
 			return;
 		var info = new ProcessStartInfo("mono", "--debug ScriptManager.exe")
 		{
-			WorkingDirectory = Path.Combine(Root, "012_comalrerelmcmScriptManager", "bin"),
+			WorkingDirectory = Path.Combine(Root, "com.alrerel.mcm.ScriptManager", "bin"),
 			UseShellExecute = false,
 			RedirectStandardOutput = true,
 		};
